@@ -1,0 +1,36 @@
+using SyneRex.CoreShared.Common;
+using SyneRex.CoreShared.Interfaces.API;
+using SyneRex.CoreShared.Services.Common;
+using SyneRex.CoreShared.Models.Notification;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Melreza.Core.Localisation;
+using Melreza.Core.Services.ComManager;
+
+namespace Melreza.Core.Views.Pages.Accueil
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HomePageContent : ContentView
+    {
+        /// <summary>
+        /// Content view for the home screen; other code fills it through Add, and the bell image
+        /// sits over the scrolling stack.
+        /// </summary>
+        public HomePageContent()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Appends in call order, so views stack top to bottom in the order they are added.
+        /// </summary>
+        internal void Add(View element)
+        {
+            this.MainStack.Children.Add(element);
+        }
+
+        private void Close_Tapped(object sender, System.EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+#pragma warning disable 1591
+
+namespace Melreza.Droid {
+    
+    
+    /// <summary>
+    ///  Responsavel pelos IDs referenciados do projeto Android
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.0.0.73")]
+    public partial class Resource {
+        static Resource() {
+            Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+    }
+}
