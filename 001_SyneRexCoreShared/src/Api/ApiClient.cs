@@ -19,6 +19,8 @@ using SyneRex.CoreShared.Service;
 
 using Microsoft.AppCenter.Analytics;
 
+using Autofac;
+
 using Newtonsoft.Json;
 
 using Plugin.Connectivity;
@@ -135,12 +137,12 @@ namespace SyneRex.CoreShared.Api
         /// Sends application/json as both Accept and the body content type; a null response body
         /// makes deserialisation return the default of T.
         /// </summary>
-        public static async Task<T> ConnectJSON<T>(string objectType, string index, Enumerator.Method method, string content = null, Dictionary<string, string> additionalHeaders = null, string overridenUrl = null)
+        public static async Task<T> ConnectJSON<T>(string objectType, string index = null, Enumerator.Method method = Enumerator.Method.GET, string content = null, Dictionary<string, string> additionalHeaders = null, string url = null)
         {
-            return JsonConvert.DeserializeObject<T>(await Connect(objectType, index, method, content, "application/json", additionalHeaders, overridenUrl));
+            return JsonConvert.DeserializeObject<T>(await Connect(objectType, index, method, content, "application/json", additionalHeaders, url));
         }
 
-        public static async Task<T> Connect<T>(string objectType, string index, Enumerator.Method method, string content = null, string overridenUrl = null) where T : new()
+        public static async Task<T> Connect<T>(string objectType, string index = null, Enumerator.Method method = Enumerator.Method.GET, string content = null, string overridenUrl = null) where T : new()
         {
             // Parses the XML response using "ResponseEntity" as the root element name.
             return XmlParser<T>.XmlToObject(await Connect(objectType, index, method, content, overridenUrl: overridenUrl), "ResponseEntity");
@@ -150,7 +152,7 @@ namespace SyneRex.CoreShared.Api
         /// Returns the body on success and null on any other status; it throws only
         /// SynchronizationException, either rethrown or raised when the device is offline.
         /// </summary>
-        public static async Task<string> Connect(string objectType, string index, Enumerator.Method method, string content = null, string accept = "application/xml", Dictionary<string, string> additionalHeaders = null, string overridenUrl = null)
+        public static async Task<string> Connect(string objectType, string index = null, Enumerator.Method method = Enumerator.Method.GET, string content = null, string accept = "application/xml", Dictionary<string, string> additionalHeaders = null, string overridenUrl = null)
         {
             try
             {

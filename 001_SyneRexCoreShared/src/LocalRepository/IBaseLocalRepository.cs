@@ -57,7 +57,7 @@ namespace SyneRex.CoreShared.LocalRepository
         /// </summary>
         Task<bool> UpdateAsync(string set, string filter, object[] filterParameters);
 
-        Task<int> ExecuteAsync(string query, object[] param);
+        Task<int> ExecuteAsync(string query, params object[] param);
 
         Task<bool> InsertOrUpdateAll(IEnumerable<TEntity> entity);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Velvalin.Common.Helpers;
 using SyneRex.CoreShared.LocalRepository;
 using SyneRex.CoreShared.Models;
 

@@ -11,7 +11,6 @@ using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Models;
 using SyneRex.CoreShared.LocalRepository;
 using Newtonsoft.Json;
-using Velvalin.Common.Helpers;
 using Autofac.Core.Lifetime;
 using TransmitState = SyneRex.CoreShared.Common.Enum.Enumerator.TransmitState;
 using Method = SyneRex.CoreShared.Common.Enum.Enumerator.Method;
@@ -33,7 +32,7 @@ namespace SyneRex.CoreShared.Managers
 		private List<TEntity> _toBeUploaded;
 		private List<TPrimaryKey> _toBeDeleted;
 
-		public BaseSyncManager(IBaseSyncLocalRepository<TEntity, TPrimaryKey> baseRepo, string basePullUrl, string basePushUrl) : base(baseRepo, basePullUrl)
+		public BaseSyncManager(IBaseSyncLocalRepository<TEntity, TPrimaryKey> baseRepo, string basePullUrl = null, string basePushUrl = null) : base(baseRepo, basePullUrl)
 		{
 			BasePushUrl = basePushUrl;
 		}

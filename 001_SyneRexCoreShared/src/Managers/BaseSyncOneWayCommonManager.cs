@@ -10,7 +10,6 @@ using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Models;
 using Newtonsoft.Json;
-using Velvalin.Common.Helpers;
 using SyneRex.CoreShared.LocalRepository;
 using Method = SyneRex.CoreShared.Common.Enum.Enumerator.Method;
 

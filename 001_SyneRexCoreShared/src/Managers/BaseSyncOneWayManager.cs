@@ -10,7 +10,6 @@ using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Models;
 using Autofac;
 using Newtonsoft.Json;
-using Velvalin.Common.Helpers;
 using SyneRex.CoreShared.LocalRepository;
 using Method = SyneRex.CoreShared.Common.Enum.Enumerator.Method;
 
@@ -26,7 +25,7 @@ namespace SyneRex.CoreShared.Managers
 	{
 		protected readonly string BasePullUrl;
 
-		public BaseSyncOneWayManager(IBaseLocalRepository<TEntity, TPrimaryKey> baseRepo, string basePullUrl) : base(baseRepo)
+		public BaseSyncOneWayManager(IBaseLocalRepository<TEntity, TPrimaryKey> baseRepo, string basePullUrl = null) : base(baseRepo)
 		{
 			BasePullUrl = basePullUrl;
 		}

@@ -24,10 +24,13 @@ namespace SyneRex.CoreShared.Models
         
         public object Meta { get; set; }
 
+        private bool? _success;
+
         /// <summary>
-        /// A reply counts as successful when Errors is null or empty, whatever Data holds.
+        /// A reply counts as successful when Errors is null or empty, whatever Data holds, until
+        /// the caller sets the outcome of its own follow-up work.
         /// </summary>
-        public bool Success => Errors == null || !Errors.Any();
+        public bool Success { get => _success ?? (Errors == null || !Errors.Any()); set => _success = value; }
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using SyneRex.CoreShared.Common.Constant;
 using SyneRex.CoreShared.Common.Enum;
-using SyneRex.CoreShared.Common.Utils;
 using Newtonsoft.Json;
 using SQLite;
 
