@@ -11,7 +11,6 @@ namespace Melreza.Core.BU
     using Autofac;
     using Melreza.Core.BU.Interface;
     using Melreza.Core.DAL.Repositories.Interface;
-    using Melreza.Core.Helpers;
     using Melreza.Core.Localisation;
     using Melreza.Core.Models;
     using Melreza.Core.Models.Deal;

@@ -1,3 +1,4 @@
+using Autofac;
 using SyneRex.CoreShared.Api;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;

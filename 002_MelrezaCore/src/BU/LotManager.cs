@@ -1,7 +1,6 @@
 using SyneRex.CoreShared.Api;
 using SyneRex.CoreShared.Common.CustomException;
 using SyneRex.CoreShared.Common.Enum;
-using SyneRex.CoreShared.Common.Interface;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Managers;
 using SyneRex.CoreShared.Models;
@@ -229,7 +228,7 @@ namespace Melreza.Core.BU
                 
                 // The download response is parsed from XML, with the ResponseEntity type name as
                 // the root element name.
-                result = XmlParser<ResponseEntity<LotEntity>>.XmlToObject(await ApiClient.Connect(nameof(LotEntity)), nameof(ResponseEntity<Entity>));
+                result = XmlParser<ResponseEntity<LotEntity>>.XmlToObject(await ApiClient.Connect(nameof(LotEntity)), nameof(ResponseEntity<LotEntity>));
                 
                 success = result.Success;
                 

@@ -1,6 +1,5 @@
 using SyneRex.CoreShared.Api;
 using SyneRex.CoreShared.Common.Enum;
-using SyneRex.CoreShared.Common.Interface;
 using SyneRex.CoreShared.Models;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Models;

@@ -19,13 +19,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Melreza.Core.Models.ExitAnnouncement;
-using Melreza.Core.Models.FoodChain;
 using Melreza.Core.Models.Notification;
 using Melreza.Core.Models.Notification.SubEntity;
 using Melreza.Core.Models.SecurityCode;
 using Newtonsoft.Json;
 using Animal = Melreza.Core.Models.Notification.SubEntity.Animal;
+using QRSanitelEntity = Melreza.Core.Models.SecurityCode.QRSanitelEntity;
+using static SyneRex.CoreShared.Common.Enum.Enumerator;
 
 namespace Melreza.Core.BU
 {

@@ -21,7 +21,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Melreza.Core.Helper;
+using Autofac;
+using static SyneRex.CoreShared.Common.Enum.Enumerator;
 
 namespace Melreza.Core.BU
 {
@@ -658,6 +659,12 @@ namespace Melreza.Core.BU
         public async Task<List<MovementNotification>> GetAllNationalTransport()
         {
             return (await GetAll()).Where(not => not.NOTP_CDE == "MMTRS").OrderByDescending(mv => mv.When).ToList();
+        }
+
+        public async Task<List<MovementNotification>> GetAllNegociant()
+        {
+            var result = await GetAll();
+            return result.ToList();
         }
 
         public async Task<List<MovementNotification>> GetAllSortie()

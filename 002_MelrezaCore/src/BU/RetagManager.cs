@@ -202,7 +202,7 @@ namespace Melreza.Core.BU
                     {
                         movement.NotificationStatus = NotificationStatus.RESPONSE_ERROR;
                         await InsertOrUpdate(movement, TransmitState.CONFIRMED);
-                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(text: $"{AppResources.AlertRetagErrorCommandBP}" + Response.Message);
+                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(message: $"{AppResources.AlertRetagErrorCommandBP}" + Response.Message);
                         success = false;
                         return success;
 
@@ -225,14 +225,14 @@ namespace Melreza.Core.BU
                             movement.NotificationId = operationNumber.ToString();
                             movement.TransmitState = TransmitState.CONFIRMED;
 
-                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(text: $"{AppResources.AlertRetagCommandBPSend}{movement.NotificationId}");
+                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(message: $"{AppResources.AlertRetagCommandBPSend}{movement.NotificationId}");
 
                         }
                         else
                         {
                             movement.NotificationStatus = NotificationStatus.RESPONSE_ERROR;
 
-                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(text: $"👎 {AppResources.GenericError}");
+                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(message: $"👎 {AppResources.GenericError}");
 
                             Microsoft.AppCenter.Analytics.Analytics.TrackEvent(nameof(RetagEntity) + "Event", new Dictionary<string, string>
                             {

@@ -34,7 +34,7 @@ using AppResources = Melreza.Core.Localisation.AppResources;
 
 namespace Melreza.Core.BU
 {
-    public class UserManager : BaseManager<UserEntity, Guid>, IUserManager
+    public class UserManager : BaseSyncManager<UserEntity, Guid>, IUserManager
     {
         private IUserRepository _userRepository;
 
@@ -707,7 +707,7 @@ namespace Melreza.Core.BU
         public async Task DisconnectAndPopupLogin()
         {
             // This check keeps a second login popup from stacking on one already open.
-            bool isPopupActive = PopupNavigation.PopupStack.Any(popup => popup.GetType() == typeof(PopUpLogin));
+            bool isPopupActive = PopupNavigation.Instance.PopupStack.Any(popup => popup.GetType() == typeof(PopUpLogin));
 
             if (!isPopupActive)
             {

@@ -1,4 +1,6 @@
 using SyneRex.CoreShared.Config;
+using Melreza.Core.Common.Scheme;
+using Xamarin.Forms;
 
 namespace Melreza.Core.Config
 {
@@ -17,6 +19,12 @@ namespace Melreza.Core.Config
         private string mobileAPI_Ciney = "https://mobile-api-1.example/";
 
         /// <summary>
+        /// When set, this address replaces the four addresses below (primary and fallback of both
+        /// APIs), e.g. to point the app at a local stand-in.
+        /// </summary>
+        private static readonly string apiUrl_override = System.Environment.GetEnvironmentVariable("MELREZA_API_URL");
+
+        /// <summary>
         /// Only the DC addresses are returned as primary; the local and test fields are read by no
         /// getter shown here.
         /// </summary>
@@ -24,7 +32,7 @@ namespace Melreza.Core.Config
         {
             get 
             {
-                return this.melreza_DC;
+                return apiUrl_override ?? this.melreza_DC;
             }
         }
 
@@ -36,7 +44,7 @@ namespace Melreza.Core.Config
         {
             get
             {
-                return melreza_Ciney;
+                return apiUrl_override ?? melreza_Ciney;
             }
         }
 
@@ -44,7 +52,7 @@ namespace Melreza.Core.Config
         {
             get 
             {
-                return this.mobileAPI_DC;
+                return apiUrl_override ?? this.mobileAPI_DC;
             }
         }
 
@@ -52,7 +60,7 @@ namespace Melreza.Core.Config
         {
             get
             {
-                return this.mobileAPI_Ciney;
+                return apiUrl_override ?? this.mobileAPI_Ciney;
             }
         }
 
@@ -122,6 +130,17 @@ namespace Melreza.Core.Config
             get
             {
                 return "VELVALIN";
+            }
+        }
+
+        /// <summary>
+        /// Colour of the affiliation's theme: the Ralvatec blue, otherwise the Velvalin green.
+        /// </summary>
+        public static Color AffiliationColor
+        {
+            get
+            {
+                return Affiliation_CODE == RALVATEC_CODE ? Theme.RALVATECBlue : Theme.Green;
             }
         }
     }

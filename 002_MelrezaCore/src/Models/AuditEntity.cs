@@ -4,7 +4,6 @@ using SyneRex.CoreShared.Common.Constant;
 using SyneRex.CoreShared.Models;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using SyneRex.CoreShared.Interface;
 using SyneRex.CoreShared.Logger;
 
 namespace Melreza.Core.Models

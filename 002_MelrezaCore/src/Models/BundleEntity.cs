@@ -1,8 +1,5 @@
-using SyneRex.CoreShared.BU.Interface;
 using SyneRex.CoreShared.Common.Constant;
-using SyneRex.CoreShared.Interface;
 using SyneRex.CoreShared.Models;
-using SyneRex.CoreShared.ProxyHTTPClient;
 using Autofac;
 using Newtonsoft.Json;
 using SQLite;

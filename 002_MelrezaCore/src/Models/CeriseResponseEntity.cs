@@ -4,9 +4,7 @@ using SQLite;
 using SyneRex.CoreShared.Common.Constant;
 using SyneRex.CoreShared.Models;
 using Newtonsoft.Json;
-using SyneRex.CoreShared.ProxyHTTPClient;
 using Autofac;
-using SyneRex.CoreShared.BU.Interface;
 using System.Xml.Serialization;
 
 namespace Melreza.Core.Models

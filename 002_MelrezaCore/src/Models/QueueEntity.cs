@@ -21,7 +21,7 @@ namespace Melreza.Core.Models
 
         public QueueEntity(string adresse, string xml)
         {
-            this.Id = new Guid();
+            this.Id = Guid.NewGuid();
             // Local time, not UTC.
             this.AddedDate = DateTime.Now;
             this.Xml = xml;

@@ -1,22 +1,15 @@
-using SyneRex.CoreShared.Common.Attribute;
 using SyneRex.CoreShared.Common.Enum;
 using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Config;
 using SyneRex.CoreShared.DependencyInjection;
-using Melreza.Core.Logger;
-using Melreza.Core.Navigation;
 using Melreza.Core.Service.Interface;
 using SyneRex.CoreShared.Services;
-using Melreza.Core.Services.Trace;
 using Melreza.Core.Views.Pages;
-using Melreza.Core.Views.Pages.Authentication;
-using Melreza.Core.Views.Pages.External;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Melreza.Core.Controllers.Deal;
 using Melreza.Core.BU;
 using SyneRex.CoreShared.Logger;
 

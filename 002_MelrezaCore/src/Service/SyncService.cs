@@ -248,7 +248,7 @@ namespace Melreza.Core.Service
         private async Task<bool> DownloadStatus(List<TroupeauEntity> troupeauList)
         {
             // The success toast stays up for 5 seconds; a failure shows nothing here.
-            var result = await AppContainer.Container.Resolve<IStatusManager>().Download(troupeauList);
+            var result = await AppContainer.Container.Resolve<IStatusManager>().Download<MelrezaEntity>(troupeauList);
             if (result)
                 UserDialogs.Instance.Toast(AppResources.AlertToutLesStatusSontÀJour, TimeSpan.FromSeconds(5));
             return result;

@@ -1,4 +1,3 @@
-using SyneRex.CoreShared.App;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

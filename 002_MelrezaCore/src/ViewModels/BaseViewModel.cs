@@ -1,6 +1,4 @@
 using SyneRex.CoreShared.Common;
-using SyneRex.CoreShared.Common.Annotation;
-using SyneRex.CoreShared.Common.Attribute;
 using SyneRex.CoreShared.Common.Enum;
 using SyneRex.CoreShared.Helpers;
 using SyneRex.CoreShared.Logger;

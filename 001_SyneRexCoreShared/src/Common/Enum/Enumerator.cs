@@ -58,7 +58,10 @@ namespace SyneRex.CoreShared.Common.Enum
         {
             Available,
             InUse,
-            UnUsable
+            UnUsable,
+            NEW,
+            TO_BE_ADDED,
+            TO_BE_REMOVED
         }
         public enum MelrezaOriginPere
         {
@@ -66,6 +69,9 @@ namespace SyneRex.CoreShared.Common.Enum
             Saillie = 1,
             Insemination = 2,
             Manuel = 3,
+            Artificielle = 4,
+            Naturelle = 5,
+            PereInconnu = 6,
         }
         public enum BoxUsed
         {
@@ -85,7 +91,27 @@ namespace SyneRex.CoreShared.Common.Enum
             [XmlEnum("ERROR")]
             Error,
             [XmlEnum("CANCEL")]
-            Cancel
+            Cancel,
+            [XmlEnum("ACCEPTED")]
+            Accepted,
+            [XmlEnum("CANCELED")]
+            Canceled,
+            [XmlEnum("CERISE_PASDERETOURSANITEL")]
+            Cerise_PasDeRetourSanitel,
+            [XmlEnum("INFORMED")]
+            Informed,
+            [XmlEnum("NOTOKSCRIPT")]
+            NotOkScript,
+            [XmlEnum("PROCESSEDONLIMSACCEPTED")]
+            ProcessedOnLimsAccepted,
+            [XmlEnum("PROCESSEDONLIMSREFUSED")]
+            ProcessedOnLimsRefused,
+            [XmlEnum("RECEIVED")]
+            Received,
+            [XmlEnum("SENT")]
+            Sent,
+            [XmlEnum("VALIDATIONERROR")]
+            ValidationError
         }
         public enum ChargementSource
         {
@@ -141,7 +167,64 @@ namespace SyneRex.CoreShared.Common.Enum
             TransportError = 8,
 
             [EnumMember]
-            TransportRequest = 9
+            TransportRequest = 9,
+
+            [EnumMember]
+            CONFIRMED = 1 << 4,
+
+            [EnumMember]
+            Cancel = 1 << 5,
+
+            [EnumMember]
+            Concrétisée = 1 << 6,
+
+            [EnumMember]
+            DEALER_UNKNOWN = 1 << 7,
+
+            [EnumMember]
+            Done = 1 << 8,
+
+            [EnumMember]
+            ERROR = 1 << 9,
+
+            [EnumMember]
+            Refusé = 1 << 10,
+
+            [EnumMember]
+            RequestCanceled = 1 << 11,
+
+            [EnumMember]
+            RequestDenied = 1 << 12,
+
+            [EnumMember]
+            RequestNotValidated = 1 << 13,
+
+            [EnumMember]
+            RequestReceive = 1 << 14,
+
+            [EnumMember]
+            RequestSent = 1 << 15,
+
+            [EnumMember]
+            RequestTransmitted = 1 << 16,
+
+            [EnumMember]
+            RequestTransporterValidated = 1 << 17,
+
+            [EnumMember]
+            RequestValidated = 1 << 18,
+
+            [EnumMember]
+            Sale = 1 << 19,
+
+            [EnumMember]
+            TRANSPORTER_UNKNOWN = 1 << 20,
+
+            [EnumMember]
+            TRANSPORT_DEMAND = 1 << 21,
+
+            [EnumMember]
+            ToSign = 1 << 22
         }
         /// <summary>
         /// Single-bit values, so types can be combined and tested with HasFlag.
@@ -162,7 +245,40 @@ namespace SyneRex.CoreShared.Common.Enum
             TransportRequest = 8,
 
             [EnumMember]
-            AnalyseRequest = 16
+            AnalyseRequest = 16,
+
+            /// <summary>
+            /// No type bit set.
+            /// </summary>
+            [EnumMember]
+            NONE = 0,
+
+            [EnumMember]
+            Achat = 1 << 5,
+
+            [EnumMember]
+            DemandeTransport = 1 << 6,
+
+            [EnumMember]
+            EnchèreEntrante = 1 << 7,
+
+            [EnumMember]
+            EnchèreSortante = 1 << 8,
+
+            [EnumMember]
+            FOR_ME_PURCHASE = 1 << 9,
+
+            [EnumMember]
+            FOR_ME_SALE = 1 << 10,
+
+            [EnumMember]
+            FOR_ME_TRANSPORT = 1 << 11,
+
+            [EnumMember]
+            TRANSPORT = 1 << 12,
+
+            [EnumMember]
+            Vente = 1 << 13
         }
         public enum FacilityType
         {
@@ -188,14 +304,38 @@ namespace SyneRex.CoreShared.Common.Enum
             Naissance,
             Sortie,
             Inventaire,
-            SaniCommande
+            SaniCommande,
+            BIRTH,
+            BUY_ANIMAL,
+            CATTLE_LIST,
+            DEMAT_TRANSPORT,
+            EXIT,
+            OPERATION,
+            OPE_FAV,
+            ParcoursAchatIndex,
+            ParcoursVenteIndex,
+            Purchase,
+            SALES,
+            SANITARY_ORDER,
+            SCAN,
+            Sale,
+            TransportIndex
         }
         public enum Method
         {
             GET,
             POST,
             DELETE,
-            PUT
+            PUT,
+            PATCH,
+            /// <summary>
+            /// Same value as GET, so ApiClient sends it as a GET.
+            /// </summary>
+            Get = GET,
+            /// <summary>
+            /// Same value as POST, so ApiClient sends it as a POST with its body.
+            /// </summary>
+            Post = POST
         }
         public enum MethodeTransfert
         {
@@ -221,7 +361,37 @@ namespace SyneRex.CoreShared.Common.Enum
             Wait,
             None,
             Valid,
-            NotValid
+            NotValid,
+            APPROUVED,
+            Active,
+            Complete,
+            Created,
+            Default,
+            Draft,
+            Error,
+            Ko,
+            Neutral,
+            New,
+            NoStatus,
+            NotProcessed,
+            NotSend,
+            Ok,
+            RESPONSE_ERROR,
+            Received,
+            Select,
+            Sent,
+            Unknown,
+            Validated,
+            Waiting,
+            warning,
+            /// <summary>
+            /// Same value as Error: the birth manager writes ERROR and the readers test Error.
+            /// </summary>
+            ERROR = Error,
+            /// <summary>
+            /// Same value as Sent: the birth manager writes SENT and the readers test Sent.
+            /// </summary>
+            SENT = Sent
         }
         public enum NotificationType
         {
@@ -233,7 +403,38 @@ namespace SyneRex.CoreShared.Common.Enum
             SortieNegociantAvecICA,
             Chargement,
             Dechargement,
-            TransportRequest
+            TransportRequest,
+            All,
+            Death,
+            Entree,
+            ExportDeBovinsDEsiSynchro,
+            ExportDeBovinsE49Synchro,
+            FoodChain,
+            InconnuLue,
+            IntroductionDeBovinsII62Synchro,
+            MortalityOlympusSynchro,
+            Mouvement,
+            MovementIN05Synchro,
+            NONE,
+            None,
+            Normal,
+            Sanitrace,
+            Slaughter,
+            SlaughterhouseExportDeBovinsI14Synchro,
+            SortieParAbattage,
+            SortieParCessionTemporaire,
+            SortieParMortalite,
+            SortieParVente,
+            TradingTrader,
+            /// <summary>
+            /// The exit types that the exit page builds its notification from. Each has the value of
+            /// the exit-type button name that SelectTypeSortie parses (SortieNormale, SortieDeces,
+            /// SortieAbattoir, SortieNegociantAvecICA), so a chosen exit reaches its case.
+            /// </summary>
+            MovementNC = SortieNormale,
+            MovementND = SortieDeces,
+            FoodChainNA = SortieAbattoir,
+            FoodChainNC = SortieNegociantAvecICA
         }
         public enum OriginPere
         {
@@ -286,7 +487,8 @@ namespace SyneRex.CoreShared.Common.Enum
             Ferme,
             Marche,
             Mon_emplacement_marche,
-            Autre
+            Autre,
+            Inconnu
         }
         /// <summary>
         /// SenderNoticed (3) equals NoneNoticedYet | DestinataireNoticed, so HasFlag on these
@@ -308,7 +510,13 @@ namespace SyneRex.CoreShared.Common.Enum
             SenderNoticed = 3,
 
             [EnumMember]
-            TransporterNoticed = 4
+            TransporterNoticed = 4,
+
+            [EnumMember]
+            NoNotification = 8,
+
+            [EnumMember]
+            NotSent = 16
         }
         public enum RamassageStatus
         {
@@ -339,7 +547,12 @@ namespace SyneRex.CoreShared.Common.Enum
         {
             MelrezaEntity,
             DateTime,
-            IntegerId
+            IntegerId,
+            BOUCLE,
+            BOVINID,
+            DATE,
+            ID,
+            MARK
         }
         public enum SerialBluetoothError
         {
@@ -347,14 +560,21 @@ namespace SyneRex.CoreShared.Common.Enum
             AdapterIsDisabled,
             NoDeviceFound,
             DeviceNotInRangeOrTurnedOff,
-            ConnectionError
+            ConnectionError,
+            Disabled,
+            PairedDeviceListEmpty,
+            SocketClosedOrBroken,
+            SocketIsNull
         }
         public enum SerialBluetoothState
         {
             Disabled,
             Enabled,
             Connected,
-            Listening
+            Listening,
+            Acquiring,
+            Ready,
+            Shutdown
         }
         public enum Sexe
         {
@@ -369,14 +589,61 @@ namespace SyneRex.CoreShared.Common.Enum
             ValidatedFromVendeur,
             ValidatedFromTransporteur,
             Aborted,
-            Archived
+            Archived,
+            Accepted,
+            Actif,
+            COMMIT,
+            COMPLETE,
+            PROCESS,
+            REJECT,
+            Rejected
         }
         public enum TransmitState
         {
             UpToDate,
             ToBeUploaded,
             ToBeDeleted,
-            ToBeReviewed
+            ToBeReviewed,
+            ALREADY_SYNCED,
+            COMPLETE,
+            CONFIRMED,
+            Cancel,
+            DELETED,
+            Deleted,
+            DoNotSent,
+            DownloadedFromServer,
+            FAILED,
+            MANUAL,
+            NOT_SYNCHRONISED,
+            None,
+            NotSent,
+            NotTransmitedYet,
+            PENDING,
+            PendingRecept,
+            PutInCloud,
+            SYNCHRONISED,
+            SYNCHRONIZED,
+            Sent,
+            Synchronized,
+            TO_BE_DELETED,
+            TRANSMIT,
+            ToBeSent,
+            Transmit,
+            True,
+            Updated,
+            WAITING_DELETE,
+            WAITING_FOR_SYNC,
+            WAIT_PUSH,
+            /// <summary>
+            /// Same value as Deleted: the lot pages write Delete and the lot push sends the rows in
+            /// Deleted as deletions.
+            /// </summary>
+            Delete = Deleted,
+            /// <summary>
+            /// Same value as ToBeUploaded: the favourite page writes Waiting and the favourite push
+            /// uploads the rows in ToBeUploaded.
+            /// </summary>
+            Waiting = ToBeUploaded
         }
         public enum TransportState
         {
@@ -411,7 +678,25 @@ namespace SyneRex.CoreShared.Common.Enum
             UNKNOWN,
             NaissanceNormale,
             Avorton,
-            MortNeBoucle
+            MortNeBoucle,
+            AVORTEMENT,
+            AbortionApres8Mois,
+            Avortee,
+            Avortement,
+            CSR,
+            Jumeaux,
+            Mort,
+            MortKyste,
+            MortNe,
+            Morte,
+            Mortinatalité,
+            Mortinee,
+            NaissanceMort,
+            NonDefini,
+            Normal,
+            Normale,
+            Single,
+            Vivant
         }
         public enum TypeRacial
         {
@@ -471,7 +756,109 @@ namespace SyneRex.CoreShared.Common.Enum
             DRVR = 1 << 11,
 
             [EnumMember]
-            QUAL = 1 << 12
+            QUAL = 1 << 12,
+
+            /// <summary>
+            /// Bits 13 to 23: one single bit per member.
+            /// </summary>
+            [EnumMember]
+            Abattoir = 1 << 13,
+
+            [EnumMember]
+            Collecteur = 1 << 14,
+
+            [EnumMember]
+            Commercant = 1 << 15,
+
+            [EnumMember]
+            Marchand = 1 << 16,
+
+            [EnumMember]
+            OPERATOR = 1 << 17,
+
+            [EnumMember]
+            Producteur = 1 << 18,
+
+            [EnumMember]
+            Qualicert = 1 << 19,
+
+            [EnumMember]
+            Qualiviande = 1 << 20,
+
+            [EnumMember]
+            TransporterManager = 1 << 21,
+
+            [EnumMember]
+            Transporteur = 1 << 22,
+
+            [EnumMember]
+            Vehicule = 1 << 23,
+
+            /// <summary>
+            /// An int has too few bits left for one bit per name, so each of the following members
+            /// holds two of bits 24 to 30, a pair no other member uses. No member's value contains
+            /// another's, so HasFlag stays exact on a value that holds any of the single-bit members
+            /// and at most one of these two-bit members.
+            /// </summary>
+            [EnumMember]
+            Abattoirs = (1 << 24) | (1 << 25),
+
+            [EnumMember]
+            Abbatoir = (1 << 24) | (1 << 26),
+
+            [EnumMember]
+            AgentCommercial = (1 << 24) | (1 << 27),
+
+            [EnumMember]
+            Aggrementee = (1 << 24) | (1 << 28),
+
+            [EnumMember]
+            All = (1 << 24) | (1 << 29),
+
+            [EnumMember]
+            Autre = (1 << 24) | (1 << 30),
+
+            [EnumMember]
+            Boucherie = (1 << 25) | (1 << 26),
+
+            [EnumMember]
+            Captif = (1 << 25) | (1 << 27),
+
+            [EnumMember]
+            Carcasier = (1 << 25) | (1 << 28),
+
+            [EnumMember]
+            CentreRassemblement = (1 << 25) | (1 << 29),
+
+            [EnumMember]
+            Eleveurs = (1 << 25) | (1 << 30),
+
+            [EnumMember]
+            GroupementTechniqueAgricole = (1 << 26) | (1 << 27),
+
+            [EnumMember]
+            Marchant = (1 << 26) | (1 << 28),
+
+            [EnumMember]
+            Pacage = (1 << 26) | (1 << 29),
+
+            [EnumMember]
+            PetitCommercant = (1 << 26) | (1 << 30),
+
+            [EnumMember]
+            PRODUCTEUR = (1 << 27) | (1 << 28),
+
+            [EnumMember]
+            Producer = (1 << 27) | (1 << 29),
+
+            [EnumMember]
+            TransporteurFRM = (1 << 27) | (1 << 30),
+
+            [EnumMember]
+            Transporteurs = (1 << 28) | (1 << 29),
+
+            [EnumMember]
+            User = (1 << 28) | (1 << 30)
         }
         public enum Vitalite
         {

@@ -5,6 +5,12 @@ namespace Melreza.Core.Common.Scheme
     public partial struct Theme
     {
         /// <summary>
+        /// The app's colours, read from code and from XAML through x:Static.
+        /// </summary>
+        public static Color Blue, RALVATECBlue, BlueBluetooth, BlueGreen, Red, Green, PrimaryColor, Orange, Violet, Gray, Pink,
+            LightGray, Snow, CyanBlue, CoolBlue, CoolBlack, BgMenuColor, SlideMenuBgColor, MainBgColor, LightYellow, DarkYellow;
+
+        /// <summary>
         /// The static constructor runs once, before any Theme colour is first read, so the values
         /// are fixed for the app's lifetime.
         /// </summary>

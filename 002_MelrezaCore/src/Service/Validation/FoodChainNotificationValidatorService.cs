@@ -2,7 +2,6 @@ using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using Autofac;
 using Melreza.Core.BU.Interface;
-using Melreza.Core.Common.Enum;
 using Melreza.Core.Models.Notification;
 using Melreza.Core.Models.Notification.SubEntity;
 using Melreza.Core.Service.Validation.Interface;

@@ -3,14 +3,11 @@ using System.Threading.Tasks;
 using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Models.Notification;
-using Melreza.Core.Models.Interface;
 using Melreza.Core.Models.Notification.SubEntity;
-using SyneRex.CoreShared.Common.Interface;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using Plugin.Connectivity;
 using Melreza.Core.Service.Validation.Interface;
-using Melreza.Core.Common.Enum;
 using SyneRex.CoreShared.Models;
 using Melreza.Core.Service.Xml;
 

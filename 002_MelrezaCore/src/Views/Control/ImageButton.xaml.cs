@@ -58,6 +58,7 @@ namespace Melreza.Core.Views.Control
 
         private string _text;
         private bool _holdsText;
+        private Color _textColor, _borderColor, _backColor;
 
         public Color TextColor
         {

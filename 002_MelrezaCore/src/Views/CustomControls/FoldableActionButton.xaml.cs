@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Melreza.Core.Common.AssetManagement;
-using Melreza.Core.Common.Client;
-using Melreza.Core.Common.Connectivity;
 using Melreza.Core.Common.Scheme;
 using Melreza.Core.Models;
-using Melreza.Core.Views.Modals;
 
 namespace Melreza.Core.Views.CustomControls
 {

@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Common.Scheme;
 using Melreza.Core.Models;
-using Melreza.Core.Views.Popup;
 using Melreza.Core.Localisation;
 
 namespace Melreza.Core.Views.CustomControls

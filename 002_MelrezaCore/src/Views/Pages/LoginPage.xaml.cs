@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Common.Scheme;
-using Melreza.Core.Enum;
 using Melreza.Core.Models;
 using Melreza.Core.Service.Interface;
 using Melreza.Core.Themes;

@@ -2,13 +2,13 @@ using Acr.UserDialogs;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Managers;
+using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models.Views.Pages.Accueil.Control;
 using Melreza.Core.Service.Interface;
 using Melreza.Core.ViewModels;
 using Melreza.Core.Views.Pages.Accueil;
-using Melreza.Core.Views.Pages.Accueil.Info;
 using Melreza.Core.Views.Pages.MenuPages;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
@@ -16,6 +16,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Contact = Melreza.Core.Views.Pages.MenuPages.Contact;
 
 namespace Melreza.Core.Views.Pages
 {

@@ -1,6 +1,5 @@
 using System;
 using SyneRex.CoreShared.Common.Constant;
-using SyneRex.CoreShared.Extensions;
 using SyneRex.CoreShared.Models;
 using SQLite;
 using System.Xml.Serialization;

@@ -14,6 +14,7 @@ using Melreza.Core.ViewModels;
 using Melreza.Core.Views.CustomControls;
 using Melreza.Core.Views.NotificationCenter.Control;
 using Melreza.Core.Views.Pages.Accueil.Control;
+using Icon = Melreza.Core.Views.Pages.Accueil.Control.Icon;
 using Melreza.Core.Views.Pages.Birth;
 using Melreza.Core.Views.Pages.Melreza;
 using Melreza.Core.Views.Pages.Deal.Purchase;

@@ -1,11 +1,7 @@
 using SyneRex.CoreShared.Common;
-using SyneRex.CoreShared.Interfaces.API;
-using SyneRex.CoreShared.Services.Common;
-using SyneRex.CoreShared.Models.Notification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Melreza.Core.Localisation;
-using Melreza.Core.Services.ComManager;
 
 namespace Melreza.Core.Views.Pages.Accueil
 {

@@ -1,16 +1,13 @@
 using Acr.UserDialogs;
-using SyneRex.CoreShared.Animations;
 using SyneRex.CoreShared.Common.Enum;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Models;
 using Autofac;
 using Melreza.Core.Common.Scheme;
-using Melreza.Core.Common.Utils;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;
 using Melreza.Core.Models.Notification;
-using Melreza.Core.Views.Animations;
 using Melreza.Core.Views.CustomControls;
 using System;
 using System.Collections.Generic;
@@ -19,12 +16,10 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Melreza.Core.App;
-using static Melreza.Core.Models.ComplementaryStaticData;
 using static Melreza.Core.Models.Notification.AnimalNotification;
 
 namespace Melreza.Core.Views.Pages.Birth
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComplementaryData : ContentPage
     {
         async void AgeDisparition_Clicked(object sender, EventArgs e)

@@ -8,18 +8,15 @@ using Melreza.Core.Localisation;
 using Melreza.Core.Models;
 using Melreza.Core.Models.ComplementaryStaticData;
 using Melreza.Core.Models.Notification;
-using Melreza.Core.Resources.CustomEffects;
 using Melreza.Core.Views.CustomControls;
 using System;
 using System.Dynamic;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SyneRex.CoreShared.Localisation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SyneRex.CoreShared.Models;
-using Melreza.Core.Views.Base;
 using static SyneRex.CoreShared.Common.Enum.Enumerator;
 
 namespace Melreza.Core.Views.Pages.Birth

@@ -3,9 +3,8 @@ namespace Melreza.Core.Views.Pages.Birth
 	using System;
 	using System.Reflection;
 	using SyneRex;
-	using Melreza.Core;
-	using Melreza.Core.Resources;
-	using Melreza.Core.Views.CustomControls;
+	using global::Melreza.Core;
+	using global::Melreza.Core.Views.CustomControls;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 	using Xamarin.Forms.Internals;
@@ -13,6 +12,15 @@ namespace Melreza.Core.Views.Pages.Birth
 	
 	public partial class ComplementaryData : global::Xamarin.Forms.ContentPage
 	{
+		private Grid SortieStackPanel, GridImage;
+		private Image logoVelvalin, logoAwe, logoSyrefen, logoLanreto, logoFwa, logoSpigva, RadioYes, RadioSelectedYes, RadioNo, RadioSelectedNo;
+		private ScrollView DaScroll;
+		private StackLayout Container, InscriptionHBStackPNL, notNormalStackPNL, BiotequeStackPNL, ColostrumStack;
+		private Frame ExtFrame, IntFrame;
+		private Label InscriptionHBLB, InscriptionHBYesLabel, InscriptionHBNoLabel, colostrumLabel;
+		private DefaultButton NomDuVeau, TypeDeVelage, NombreDeVelage, Race, Poids, TypePoids, Format, Ossature, AgeDisparition, CauseDisparition,
+			Vitalite, Presentation, AptitudeABoire, Conformation, PerimThoracique, VeauAuPis, Defauts, Origine, TauxIgG, Conservation, Delai, Quantite,
+			Commentaire, Scroll, Suivant;
 		
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private void InitializeComponent()
@@ -55,10 +63,14 @@ namespace Melreza.Core.Views.Pages.Birth
 			logoAwe = CreateLogo("logo_awe.png");
 			logoSyrefen = CreateLogo("logo_brimedex.png");
 			logoLanreto = CreateLogo("logo_lanreto.png");
+			logoFwa = CreateLogo("logo_cgta.png");
+			logoSpigva = CreateLogo("logo_spigva.png");
 			GridImage.Children.Add(logoVelvalin);
 			GridImage.Children.Add(logoAwe);
 			GridImage.Children.Add(logoSyrefen);
 			GridImage.Children.Add(logoLanreto);
+			GridImage.Children.Add(logoFwa);
+			GridImage.Children.Add(logoSpigva);
 			headerStack.Children.Add(GridImage);
 			SortieStackPanel.Children.Add(headerStack);
 

@@ -6,23 +6,16 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 
 using Melreza.Core.Service.Interface;
-using Melreza.Core.Views.Base.Holo;
-using Melreza.Core.Service.Implementation;
 using System.Linq;
-using Melreza.Core.Animations;
 using Melreza.Core.Localisation;
-using Melreza.Core.Common.Enumerators;
-using Melreza.Core.Utils.Extention;
 
 using Melreza.Core.Views.Control;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
-using Melreza.Core.Common.Excpetions;
 using Melreza.Core.Common.Scheme;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
-using SyneRex.CoreShared.Service.Interface;
 using Autofac;
 
 namespace Melreza.Core.Views.Pages.Consult

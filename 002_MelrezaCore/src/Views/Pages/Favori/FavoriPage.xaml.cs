@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using SyneRex.CoreShared.Common.Constant;
-using SyneRex.CoreShared.Common.Page;
 using SyneRex.CoreShared.DependencyInjection;
 using Autofac;
 using Melreza.Core.Models;

@@ -3,6 +3,7 @@ using Melreza.Core.Common.Scheme;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;
 using Melreza.Core.Views.CustomControls;
+using QrLecteur = Melreza.Core.Views.Control.QrLecteur;
 using Melreza.Core.Views.Pages.Melreza.Details;
 using Melreza.Core.Views.Pages.Melreza.Control;
 using Acr.UserDialogs;

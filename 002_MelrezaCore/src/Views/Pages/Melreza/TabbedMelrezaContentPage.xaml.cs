@@ -7,6 +7,7 @@ using Melreza.Core.Localisation;
 using Melreza.Core.Models;
 using Melreza.Core.Views.Control;
 using Melreza.Core.Views.CustomControls;
+using QrLecteur = Melreza.Core.Views.Control.QrLecteur;
 using Melreza.Core.Views.Pages.Melreza.Control;
 using Melreza.Core.Views.Pages.Melreza.Details;
 using Microsoft.AppCenter.Analytics;

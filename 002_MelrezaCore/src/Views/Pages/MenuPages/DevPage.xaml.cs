@@ -7,7 +7,6 @@ using Autofac;
 using Melreza.Core.Common.Scheme;
 using Melreza.Core.DAL.Repositories.Interface;
 using Melreza.Core.Models.Notification;
-using Melreza.Core.Models.WorkedModel;
 using Melreza.Core.Themes;
 using Melreza.Core.Views.CustomControls;
 using Melreza.Core.Views.Pages.Tutorial;

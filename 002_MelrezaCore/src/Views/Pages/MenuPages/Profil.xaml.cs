@@ -12,6 +12,7 @@ using Melreza.Core.Localisation;
 using SyneRex.CoreShared.Common.Constant;
 using System.Collections.Generic;
 using SyneRex.CoreShared.Data;
+using DataBaseInfoEntity = SyneRex.CoreShared.Data.DataBaseInfoEntity;
 using Melreza.Core.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -6,10 +6,10 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
     using System.Threading.Tasks;
     using SyneRex.CoreShared.DependencyInjection;
     using Autofac;
-    using Melreza.Core.BU.Interface;
-    using Melreza.Core.Localisation;
-    using Melreza.Core.Models.NotificationCenterEntity;
-    using Melreza.Core.Views.Pages.NotificationCenter.Control;
+    using global::Melreza.Core.BU.Interface;
+    using global::Melreza.Core.Localisation;
+    using global::Melreza.Core.Models.NotificationCenterEntity;
+    using global::Melreza.Core.Views.Pages.NotificationCenter.Control;
     using Rg.Plugins.Popup.Enums;
     using Rg.Plugins.Popup.Extensions;
     using Rg.Plugins.Popup.Pages;

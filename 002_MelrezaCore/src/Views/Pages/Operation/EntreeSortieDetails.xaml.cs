@@ -7,7 +7,6 @@ using Acr.UserDialogs;
 using SyneRex.CoreShared.Common.Enum;
 using Autofac;
 using SyneRex.CoreShared.DependencyInjection;
-using SyneRex.CoreShared.Navigation;
 using Melreza.Core.Common.Constant;
 using Melreza.Core.Models;
 using Melreza.Core.Views;

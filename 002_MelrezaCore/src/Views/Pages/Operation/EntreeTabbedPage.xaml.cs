@@ -9,11 +9,10 @@ using Melreza.Core.BU.Interface;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;
 using Melreza.Core.Models.Notification;
-using Melreza.Core.Services.Interfaces;
 using Melreza.Core.Views.Components;
 using Melreza.Core.Views.Control;
 using Melreza.Core.Views.CustomControls;
-using Melreza.Core.Views.Tools;
+using QrLecteur = Melreza.Core.Views.Control.QrLecteur;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
@@ -137,7 +136,7 @@ namespace Melreza.Core.Views.Pages.Operation
             foreach (var entity in _listSortie)
             {
                 // The month name is written out in AppResources.Culture.
-                var contentButton = new ContentButtonPage(entity.When.ToString("dd-MMMM-yyyy HH:mm", AppResources.Culture));
+                var contentButton = new ContentButtonPage(entity.When.ToString("dd-MMMM-yyyy HH:mm", AppResources.Culture), "");
                 contentButton.Clicked += Button_Clicked;
                 MainStackPanel.Children.Add(contentButton);
             }

@@ -136,8 +136,8 @@ namespace Melreza.Core.Views.Pages.Operation
             {
                 var itemOp = new ContentButtonPage(movementNotification.GenrateFirstLineString(),
                     movementNotification.GenerateSecondLineString(), movementNotification.Id,
-                    notopCde: movementNotification.NOTP_CDE, moveNotificationStatus: movementNotification.NotificationStatus,
-                    animalCategory: movementNotification.CeriseXmlStatus);
+                    ThirdLine: movementNotification.NOTP_CDE, status: movementNotification.NotificationStatus,
+                    xmlStatus: movementNotification.CeriseXmlStatus);
                 itemOp.Clicked += Button_Clicked;
                 MainStackPanel.Children.Add(itemOp);
             }

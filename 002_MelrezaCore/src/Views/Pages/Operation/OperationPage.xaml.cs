@@ -1,5 +1,4 @@
 using System;
-using SyneRex.CoreShared.Dialogs;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Services;
 using Autofac;
@@ -9,10 +8,8 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Collections.Generic;
 using Melreza.Core.ViewModels;
-using Melreza.Core.ViewModels.Page;
 using SyneRex.CoreShared.Managers;
 using Melreza.Core.Models;
-using SyneRex.CoreShared.Framework;
 using Melreza.Core.Views.CustomControls;
 
 namespace Melreza.Core.Views.Pages.Operation

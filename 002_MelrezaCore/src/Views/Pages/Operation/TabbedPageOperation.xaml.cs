@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Melreza.Core.BU.Interface;
-using Melreza.Core.Helper;
 using SyneRex.CoreShared.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

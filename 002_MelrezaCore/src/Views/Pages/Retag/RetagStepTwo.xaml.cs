@@ -75,7 +75,7 @@ namespace Melreza.Core.Views.Pages.Retag
 
             // Only retags whose transmit state is not None are kept; checkingBoucleToAdd refuses
             // any tag already found in them.
-            _retagAlreadyExistingList = Task.Run(async () => await AppContainer.Container.Resolve<IRetagManager>().GetAll()).Result.Where(rtg => rtg.TransmitState != ETransmitState.None).ToList();
+            _retagAlreadyExistingList = Task.Run(async () => await AppContainer.Container.Resolve<IRetagManager>().GetAll()).Result.Where(rtg => rtg.TransmitState != Enumerator.TransmitState.None).ToList();
 
             _user = Task.Run(async () => await AppContainer.Container.Resolve<IUserManager>().GetUser("CurrentUser")).Result;
             ITroupeauManager troupeauManager = AppContainer.Container.Resolve<ITroupeauManager>();

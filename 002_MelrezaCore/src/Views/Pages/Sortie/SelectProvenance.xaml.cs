@@ -15,7 +15,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SyneRex.CoreShared.Helpers;
-using SyneRex.CoreShared.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static SyneRex.CoreShared.Common.Enum.Enumerator;

@@ -11,7 +11,6 @@ using SyneRex.CoreShared.Models;
 using Autofac;
 using Acr.UserDialogs;
 using Melreza.Core.BU.Interface;
-using Melreza.Core.BU.Service;
 using Melreza.Core.Common.Scheme;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;

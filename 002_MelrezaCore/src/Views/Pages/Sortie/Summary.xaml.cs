@@ -4,11 +4,9 @@ using SyneRex.CoreShared.Models;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;
-using Melreza.Core.Models.CriteoRegistration;
 using Melreza.Core.Models.Notification;
 using Melreza.Core.Models.Notification.SubEntity;
 using Melreza.Core.Views.CustomControls;
-using Melreza.Core.Views.Pages.Scan;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +15,6 @@ using SyneRex.CoreShared.Logger;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
-using SyneRex.CoreShared.Models.Custom;
 using SyneRex.CoreShared.Common.Enum;
 using System.Threading;
 using System.Threading.Tasks;
@@ -409,17 +406,17 @@ namespace Melreza.Core.Views.Pages.Sortie
 
             bool check = true;
 
-            if (_notification is Melreza.Core.Models.Notification.MovementNotification)
+            if (_notification is global::Melreza.Core.Models.Notification.MovementNotification)
             {
                 var check1 = check;
-                var update = await _movementNotificationManager.InsertOrUpdate((Melreza.Core.Models.Notification.MovementNotification)_notification);
+                var update = await _movementNotificationManager.InsertOrUpdate((global::Melreza.Core.Models.Notification.MovementNotification)_notification);
                 check = check1 && update;
             }
-            else if (_notification is Melreza.Core.Models.Notification.FoodChainNotification)
+            else if (_notification is global::Melreza.Core.Models.Notification.FoodChainNotification)
             {
                 // A food chain notification is first passed through SortItAllOut, and the
                 // resulting set is saved as a whole through InsertOrUpdateAll.
-                var sortedList = await _foodChainNotificationManager.SortItAllOut((Melreza.Core.Models.Notification.FoodChainNotification)_notification);
+                var sortedList = await _foodChainNotificationManager.SortItAllOut((global::Melreza.Core.Models.Notification.FoodChainNotification)_notification);
                 var check1 = check;
                 var update = await _foodChainNotificationManager.InsertOrUpdateAll(sortedList);
                 check = check1 && update;

@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SyneRex.CoreShared.DependencyInjection;
 using Melreza.Core.BU.Interface;
-using Melreza.Core.Common.Enums;
-using Melreza.Core.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
@@ -13,7 +11,6 @@ using SyneRex.CoreShared.Common.Enum;
 using Autofac;
 using Melreza.Core.Models;
 using Melreza.Core.Views.CustomControls;
-using Melreza.Core.Views.Pages.FermesPages;
 using SyneRex.CoreShared.Logger;
 using Enumerator = SyneRex.CoreShared.Common.Enum.Enumerator;
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melreza.Core.Views.Pages.Tutorial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Home : PopupPage
     {
         /// <summary>

@@ -3,13 +3,6 @@ namespace Melreza.Core.Views.Pages.Tutorial
     using System;
     using System.Threading.Tasks;
     using Acr.UserDialogs;
-    using Melreza.Core.API.Service.Institutionnel;
-    using Melreza.Core.Common.Exception;
-    using Melreza.Core.Common.Manager;
-    using Melreza.Core.Databases.Manager;
-    using Melreza.Core.Entity.Institutionnel;
-    using Melreza.Core.Entity.Security;
-    using Melreza.Core.Resources.Language;
     using Rg.Plugins.Popup.Extensions;
     using Rg.Plugins.Popup.Pages;
     using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using SyneRex.CoreShared.Forms.Controls;
 using Autofac;
 using System;
 using System.Collections.Generic;

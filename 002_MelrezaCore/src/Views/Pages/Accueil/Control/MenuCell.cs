@@ -46,7 +46,7 @@ namespace Melreza.Core.Views.Pages.Accueil.Control
                 },
             };
 
-            stacklayout.SetDynamicResource(BackgroundColorProperty, "PageBackgroundColor");
+            stacklayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "PageBackgroundColor");
 
             View = stacklayout;
         }

@@ -3,8 +3,8 @@ using SyneRex.CoreShared.Common;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Managers;
-using SyneRex.CoreShared.Managers.user;
 using SyneRex.CoreShared.Models;
+using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Common.Scheme;
 using Melreza.Core.Localisation;
@@ -270,7 +270,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
             // add of the same animal does nothing here, so it does not toggle it back out.
             if (!MelrezaListStackL.Children.Any(b => b.ClassId == melreza.Id))
             {
-                var foldableButton1 = new FoldableButton(melreza, deleteAllowed: true);
+                var foldableButton1 = new FoldableButton(melreza, showDelete: true);
 
                 // With partyAtMyHouse, the default, birth/age, sex, breed and health status lines
                 // are added under the animal.
@@ -321,7 +321,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
 
                 // Every animal gets a price tag. Touching it prompts for a price for that animal
                 // alone.
-                var priceTag = new Control.PriceTag()
+                var priceTag = new Views.Control.PriceTag()
                 {
                     MelrezaId = melreza.Id,
                 };
@@ -340,7 +340,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         {
             try
             {
-                var priceTag = (Control.PriceTag)sender;
+                var priceTag = (Views.Control.PriceTag)sender;
                 var prompt = await UserDialogs.Instance.PromptAsync(null,
                                                                     null,
                                                                     AppResources.BoutonOk,
@@ -563,7 +563,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
                     // AnimalCount is recomputed just before the summary so it matches the final
                     // list.
                     _notification.AnimalCount = _notification.AnimalList.Count();
-                    await Navigation.PushAsync(new Pages.Deal.Sale.Summary(_notification, true, DealType.Sale), true);
+                    await Navigation.PushAsync(new Pages.Deal.Summary(_notification, true, DealType.Sale), true);
                 }
             }
             catch (Exception ex)
@@ -848,7 +848,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         {
             if (await App.CheckCameraPermissions())
             {
-                var lecteur = new Control.QrLecteur(false);
+                var lecteur = new Views.Control.QrLecteur(false);
                 lecteur.PropertyChanged += Lecteur_PropertyChanged;
                 await Navigation.PushPopupAsync(lecteur);
             }
@@ -858,7 +858,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         {
             try
             {
-                var lecteur = (Control.QrLecteur)sender;
+                var lecteur = (Views.Control.QrLecteur)sender;
                 var resulte = lecteur.Result;
                 if (resulte != null)
                 {

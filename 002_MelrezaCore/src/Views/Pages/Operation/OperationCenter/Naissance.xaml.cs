@@ -2,7 +2,6 @@ using SyneRex.CoreShared.Common.Enum;
 using SyneRex.CoreShared.DependencyInjection;
 using Autofac;
 using Melreza.Core.BU.Interface;
-using Melreza.Core.Helpers;
 using Melreza.Core.Localisation;
 using Melreza.Core.Models.Notification;
 using Melreza.Core.Views.CustomControls;

@@ -4,11 +4,12 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
     using SyneRex.CoreShared.Common.Enum;
     using SyneRex.CoreShared.DependencyInjection;
     using Autofac;
-    using Melreza.Core.BU;
-    using Melreza.Core.Localisation;
-    using Melreza.Core.Models;
-    using Melreza.Core.Views;
-    using Melreza.Core.Views.Pages.Operation.OperationCenter.Control;
+    using global::Melreza.Core.BU;
+    using global::Melreza.Core.BU.Interface;
+    using global::Melreza.Core.Localisation;
+    using global::Melreza.Core.Models;
+    using global::Melreza.Core.Views;
+    using global::Melreza.Core.Views.Pages.Operation.OperationCenter.Control;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -52,7 +53,7 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
             Device.BeginInvokeOnMainThread(() =>
             {
                 this.StackMessageNoMovement.IsVisible = !RetagList.Any();
-                foreach (var control in MainStackPanel.Children.Where(i => i is Melreza.Core.Views.CustomControls.ContentButtonPage).ToList())
+                foreach (var control in MainStackPanel.Children.Where(i => i is global::Melreza.Core.Views.CustomControls.ContentButtonPage).ToList())
                     control.IsVisible = false;
                 MainStackPanel.Children.Clear();
             });
@@ -60,7 +61,7 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
             // own record's Id.
             foreach (var movement in RetagList)
             {
-                var button = new Melreza.Core.Views.CustomControls.ContentButtonPage(movement.GenrateFirstLineString(),
+                var button = new global::Melreza.Core.Views.CustomControls.ContentButtonPage(movement.GenrateFirstLineString(),
                     movement.GenerateSecondLineString(), movement.Id, null, movement.NOTP_CDE, movement.NotificationStatus, null, movement.CeriseXmlStatus);
 
                 button.Clicked += Button_Clicked;

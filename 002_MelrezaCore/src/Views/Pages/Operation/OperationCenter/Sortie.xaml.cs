@@ -6,7 +6,6 @@ using SyneRex.CoreShared.DependencyInjection;
 using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Localisation;
-using Melreza.Core.Models.Cerise.Xml;
 using Melreza.Core.Models.Notification;
 using Melreza.Core.Views.CustomControls;
 using Melreza.Core.Views.Pages.Operation.OperationCenter.Control;

@@ -183,7 +183,7 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
         {
             try
             {
-                var summary = (Melreza.Core.Views.Pages.Deal.Summary)sender;
+                var summary = (global::Melreza.Core.Views.Pages.Deal.Summary)sender;
                 if (summary.IsDone)
                 {
                     // Same single-shot pattern as the swipe handler: detach, then refetch and

@@ -1,7 +1,5 @@
 using Melreza.Core.Localisation;
 using Melreza.Core.Models;
-using Melreza.Core.Repository.Sql;
-using Melreza.Core.Repository.Sql.Service.Database;
 using Melreza.Core.Service.Xml;
 using Melreza.Core.Views.CustomControls;
 using Rg.Plugins.Popup.Extensions;
@@ -17,9 +15,7 @@ using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
 using Plugin.Connectivity;
 using SyneRex.CoreShared;
-using Melreza.Core.Common.Configuration;
 using SyneRex.CoreShared.Api;
-using Melreza.Core.Views.Tests.Control;
 
 namespace Melreza.Core.Views.Pages.Retag.Control
 {

@@ -3,7 +3,6 @@ using SyneRex.CoreShared.Common.Enum;
 using SyneRex.CoreShared.DependencyInjection;
 using SyneRex.CoreShared.Logger;
 using SyneRex.CoreShared.Models;
-using SyneRex.CoreShared.Views.Pages.Abstractions;
 using Autofac;
 using Melreza.Core.BU.Interface;
 using Melreza.Core.Common.Scheme;

@@ -1,0 +1,18 @@
+using SyneRex.CoreShared.Data;
+using SyneRex.CoreShared.LocalRepository;
+using Melreza.Core.DAL.Repositories.ComplementaryStaticData.Interface;
+using Melreza.Core.Models.ComplementaryStaticData;
+
+namespace Melreza.Core.DAL.Repositories.ComplementaryStaticData
+{
+    /// <summary>
+    /// Local reference list of calving types keyed by a string code; behaviour is entirely
+    /// inherited from BaseLocalRepository over the injected ISqLite.
+    /// </summary>
+    public class TypeDeVelageRepository : BaseLocalRepository<TypeDeVelage, string>, ITypeDeVelageRepository
+    {
+        public TypeDeVelageRepository(ISqLite sqlite) : base(sqlite)
+        {
+        }
+    }
+}

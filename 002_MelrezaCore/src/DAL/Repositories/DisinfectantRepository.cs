@@ -1,0 +1,18 @@
+using SyneRex.CoreShared.Data;
+using SyneRex.CoreShared.LocalRepository;
+using Melreza.Core.DAL.Repositories.Interface;
+using Melreza.Core.Models;
+
+namespace Melreza.Core.DAL.Repositories
+{
+    /// <summary>
+    /// Local store for DisinfectantEntity rows keyed by int; all data access comes from
+    /// BaseLocalRepository over the injected ISqLite.
+    /// </summary>
+    public class DisinfectantRepository : BaseLocalRepository<DisinfectantEntity, int>, IDisinfectantRepository
+    {
+        public DisinfectantRepository(ISqLite sqlite) : base(sqlite)
+        {
+        }
+    }
+}
