@@ -109,6 +109,19 @@ IResult Sortie(bool succes, string message = "")
     return Enveloppe.Xml(new BaseSyncOuput { Success = succes, Message = message });
 }
 
+IResult Json<T>(T donnees, string erreur = null)
+{
+    var reponse = new StandardJsonResponse<T>
+    {
+        Data = donnees,
+        Errors = erreur == null ? null : new List<Error> { new Error { Code = erreur, Title = erreur } },
+    };
+    // Success written out as well, whether the app's class computes it or reads it.
+    var json = Newtonsoft.Json.Linq.JObject.FromObject(reponse);
+    json["Success"] = erreur == null;
+    return Results.Content(json.ToString(Newtonsoft.Json.Formatting.None), "application/json", Encoding.UTF8);
+}
+
 IResult Declaration(Verdict verdict)
 {
     // An accepted declaration: its operation number in Message. A refusal: the error code in
@@ -201,17 +214,14 @@ app.MapPost("/NotificationResponseEntity", async (HttpContext contexte) =>
     return Sortie(entree != null && store.EnregistrerReponsesAvis(Moi(contexte), entree.ToUpdate));
 });
 
-app.MapGet("/SystemMessageEntity", (HttpContext contexte) =>
-{
-    var message = store.MessageSysteme(Moi(contexte));
-    return Liste(message == null ? new List<SystemMessageEntity>() : new List<SystemMessageEntity> { message });
-});
+// The system message goes through the common API in JSON (SystemMessageManager).
+app.MapGet("/SystemMessageEntity", (HttpContext contexte) => Json(store.MessageSysteme(Moi(contexte))));
 
 app.MapPost("/SystemMessageUserEntity", async (HttpContext contexte) =>
 {
-    var lu = Enveloppe.Lire<SystemMessageUserEntity>(await Corps(contexte.Request), nameof(SystemMessageUserEntity));
+    var lu = JsonConvert.DeserializeObject<SystemMessageUserEntity>(await Corps(contexte.Request));
     var fait = lu != null && store.AcquitterMessage(Moi(contexte), lu.systemmessage_id, lu.approuved);
-    return Texte(fait, fait ? "OK" : "UNKNOWN MESSAGE");
+    return Json(lu, fait ? null : "UNKNOWN MESSAGE");
 });
 
 #endregion
@@ -229,7 +239,7 @@ app.MapGet("/ProductionUnitEntity", (HttpContext contexte) => Liste(store.Unites
 app.MapGet("/MelrezaEntity/{**reste}", (HttpContext contexte) =>
 {
     var moi = Moi(contexte);
-    var s = (contexte.Request.Path.Value ?? "").Substring("/MelrezaEntity/".Length).Split('/').Select(Uri.UnescapeDataString).ToArray();
+    var s = (contexte.Request.Path.Value ?? "").Substring("/MelrezaEntity/".Length).Split('/');
     DateTime Jour(string texte) => DateTime.ParseExact(texte, new[] { "yyyy-MM-dd", "yyyy-M-d" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
 
     if (s.Length == 1)
@@ -332,11 +342,21 @@ app.MapGet("/SortieEntity", () => Liste(new List<SortieEntity>()));
 
 #region Déclarations
 
-app.MapPost("/AnimalNotification", async (HttpContext contexte) => Declaration(store.DeclarerNaissance(Moi(contexte), await Corps(contexte.Request))));
+// Block bodies: an expression-bodied async handler would bind to RequestDelegate and drop its reply.
+app.MapPost("/AnimalNotification", async (HttpContext contexte) =>
+{
+    return Declaration(store.DeclarerNaissance(Moi(contexte), await Corps(contexte.Request)));
+});
 
-app.MapPost("/MovementNotification", async (HttpContext contexte) => Declaration(store.DeclarerSortie(Moi(contexte), await Corps(contexte.Request))));
+app.MapPost("/MovementNotification", async (HttpContext contexte) =>
+{
+    return Declaration(store.DeclarerSortie(Moi(contexte), await Corps(contexte.Request)));
+});
 
-app.MapPost("/FoodChainNotification", async (HttpContext contexte) => Declaration(store.DeclarerSortie(Moi(contexte), await Corps(contexte.Request))));
+app.MapPost("/FoodChainNotification", async (HttpContext contexte) =>
+{
+    return Declaration(store.DeclarerSortie(Moi(contexte), await Corps(contexte.Request)));
+});
 
 app.MapGet("/CeriseXmlStatusEntity/{numero}/{notification}", (HttpContext contexte, string numero, string notification) =>
     Un(store.Etat(Moi(contexte), numero, notification), "UNKNOWN OPERATION"));
@@ -368,16 +388,6 @@ app.MapPost("/RetagEntity", async (HttpContext contexte) =>
 
 #region Intentions de vente (JSON)
 
-IResult Json(List<DealEntity> affaires, string erreur = null)
-{
-    var reponse = new StandardJsonResponse<List<DealEntity>>
-    {
-        Data = affaires,
-        Errors = erreur == null ? null : new List<Error> { new Error { Code = erreur, Title = erreur } },
-    };
-    return Results.Content(JsonConvert.SerializeObject(reponse), "application/json", Encoding.UTF8);
-}
-
 app.MapGet("/IntentionVente", (HttpContext contexte) => Json(store.Affaires(Moi(contexte))));
 
 app.MapGet("/IntentionVente/{id}", (HttpContext contexte, Guid id) =>
@@ -406,13 +416,48 @@ public static class Enveloppe
     private static readonly ConcurrentDictionary<(Type, string), XmlSerializer> _serialiseurs = new ConcurrentDictionary<(Type, string), XmlSerializer>();
     private static int _numeroDeReponse;
 
+    private static readonly XmlAttributeOverrides _sansSetterPublic = SansSetterPublic();
+
     /// <summary>
     /// One serializer per type and root: built with an XmlRootAttribute, the framework does not
     /// cache it.
     /// </summary>
     private static XmlSerializer Serialiseur(Type type, string racine)
     {
-        return _serialiseurs.GetOrAdd((type, racine), cle => new XmlSerializer(cle.Item1, new XmlRootAttribute { ElementName = cle.Item2, IsNullable = true }));
+        return _serialiseurs.GetOrAdd((type, racine), cle => new XmlSerializer(cle.Item1, _sansSetterPublic, Type.EmptyTypes, new XmlRootAttribute { ElementName = cle.Item2, IsNullable = true }, null));
+    }
+
+    /// <summary>
+    /// Leaves out the app's properties whose setter is not public (MelrezaEntity.DisplayBirthdayAndAge,
+    /// ImageSex…): the XML the app's entities were written for has no such element, and on this
+    /// runtime XmlSerializer refuses a type that has one.
+    /// </summary>
+    private static XmlAttributeOverrides SansSetterPublic()
+    {
+        var overrides = new XmlAttributeOverrides();
+        foreach (var assembly in new[] { typeof(MelrezaEntity).Assembly, typeof(UserEntity).Assembly })
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            foreach (var type in types.Where(t => t.IsClass))
+            {
+                foreach (var propriete in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (propriete.GetMethod?.IsPublic == true && propriete.SetMethod != null && !propriete.SetMethod.IsPublic)
+                    {
+                        overrides.Add(type, propriete.Name, new XmlAttributes { XmlIgnore = true });
+                    }
+                }
+            }
+        }
+        return overrides;
     }
 
     public static int NumeroDeReponse()

@@ -13,6 +13,7 @@ using Melreza.Core.Models.ComplementaryStaticData;
 using Melreza.Core.Models.Deal;
 using Melreza.Core.Models.Notification.Response;
 using Melreza.Core.Models.NotificationCenterEntity;
+using Melreza.Core.Models.SecurityCode;
 using Melreza.Core.Models.SystemMessage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -205,7 +206,10 @@ namespace Velvalin.Api
                 {
                     bovin.DerniereDateDeVelage = aujourdhui.AddDays(-(int)b["VelageIlYaJours"]);
                 }
-                bovin.Status = bovin.Status ?? StatutParDefaut();
+                if (b["Status"] == null)
+                {
+                    bovin.Status = StatutParDefaut();
+                }
                 bovin.Status.Id = bovin.Id;
                 bovin.Owned = true;
                 store._bovins.Add(bovin);
@@ -1029,20 +1033,23 @@ namespace Velvalin.Api
         }
 
         /// <summary>
-        /// Keeps the operators whose type shares a flag with one of the asked types; a type the
+        /// Keeps the operators that have one of the asked types (HasFlag, as the app tests them; a
+        /// composite of single-bit types such as IMPORTANT asks for any of its members). A type the
         /// app's enum cannot read, or none, does not filter.
         /// </summary>
         private static bool DuType(Operateur operateur, string type, string type2)
         {
-            Enumerator.UserType masque = 0;
+            var demandes = new List<Enumerator.UserType>();
             foreach (var t in new[] { type, type2 })
             {
-                if (!string.IsNullOrEmpty(t) && Enum.TryParse(t, out Enumerator.UserType valeur))
+                if (!string.IsNullOrEmpty(t) && Enum.TryParse(t, out Enumerator.UserType valeur) && valeur != 0)
                 {
-                    masque |= valeur;
+                    demandes.Add(valeur);
                 }
             }
-            return masque == 0 || (operateur.Type & masque) != 0;
+            const int bitsSimples = (1 << 24) - 1;
+            return !demandes.Any() || demandes.Any(d => operateur.Type.HasFlag(d)
+                || (((int)d & ~bitsSimples) == 0 && ((int)operateur.Type & (int)d) != 0));
         }
 
         public List<FavoriEntity> ParOperateur(string numero, string type, string type2)

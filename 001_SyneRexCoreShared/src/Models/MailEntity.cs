@@ -7,6 +7,7 @@ using SyneRex.CoreShared.Managers;
 using Autofac;
 using Plugin.Connectivity;
 using Xamarin.Essentials;
+using System.Xml.Serialization;
 
 namespace SyneRex.CoreShared.Models
 {
@@ -18,20 +19,35 @@ namespace SyneRex.CoreShared.Models
     {
         public string Message { get; set; }
         
+        [XmlIgnore]
+        
         public string AppBuild { get; private set; }
+        [XmlIgnore]
         public string AppVersion { get; private set; }
+        [XmlIgnore]
         public string DeviceName { get; private set; }
+        [XmlIgnore]
         public string PlateformType { get; private set; }
+        [XmlIgnore]
         public bool IsDevice { get; private set; }
+        [XmlIgnore]
         public string Manufacturer { get; private set; }
+        [XmlIgnore]
         public string Model { get; private set; }
+        [XmlIgnore]
         public string Platform { get; private set; }
+        [XmlIgnore]
         public string Version { get; private set; }
+        [XmlIgnore]
         public int VersionNumber { get; private set; }
+        [XmlIgnore]
         public string ConnectivityType { get; private set; }
+        [XmlIgnore]
         public string UserName { get; private set; }
         public string OperatorNumber { get; set; }
+        [XmlIgnore]
         public string UserLangue { get; private set; }
+        [XmlIgnore]
         public string UserEmail { get; private set; }
         
         public string AppMobileConcerned { get; set; }

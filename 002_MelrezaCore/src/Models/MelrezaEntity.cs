@@ -158,6 +158,8 @@ namespace Melreza.Core.Models
             get => !string.IsNullOrEmpty(Qualifie);
         }
 
+
+        [XmlIgnore]
         public string DisplayBirthdayAndAge
         {
             get => GetShortBirthAndAge();
@@ -165,6 +167,7 @@ namespace Melreza.Core.Models
             // computed text.
             private set => _ = value;
         }
+        [XmlIgnore]
         public string ImageSex
         {
             get => GetImageSexe();
