@@ -158,7 +158,6 @@ namespace Melreza.Core.Models
             get => !string.IsNullOrEmpty(Qualifie);
         }
 
-
         [XmlIgnore]
         public string DisplayBirthdayAndAge
         {
