@@ -209,9 +209,20 @@ namespace Melreza.Host
 
         public event EventHandler WhenErrorHappened;
 
-        public event EventHandler WhenStateIsChanging;
+        /// <summary>
+        /// Never raised: with no adapter the state does not change and nothing is read.
+        /// </summary>
+        public event EventHandler WhenStateIsChanging
+        {
+            add { }
+            remove { }
+        }
 
-        public event EventHandler WhenHasRedSomething;
+        public event EventHandler WhenHasRedSomething
+        {
+            add { }
+            remove { }
+        }
 
         public string Data { get; private set; }
 

@@ -1,12 +1,12 @@
 // Stands in for the phone's screen and touch: prints the page on top (popups, modals, navigation)
 // as numbered lines and turns the input lines into taps, typing, the back key and camera reads.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
@@ -56,6 +56,12 @@ namespace Headless
             while (true)
             {
                 Settle();
+
+                Exception error;
+                while (HeadlessForms.Errors.TryDequeue(out error))
+                {
+                    _terminal.WriteLine("error: " + Describe(error));
+                }
 
                 var dialog = _terminal.NextDialog();
                 if (dialog != null)
@@ -174,8 +180,9 @@ namespace Headless
                         }
                         else
                         {
-                            var text = words.Length > 2 ? words[2] : "";
-                            Do(() => item.Type(text));
+                            // The text is all after the number and one space, spaces kept.
+                            var typed = Regex.Match(line, @"^\s*\S+\s+\S+ ?(.*)$").Groups[1].Value;
+                            Do(() => item.Type(typed));
                         }
                     }
                     else if (item.Question != null)
@@ -212,6 +219,23 @@ namespace Headless
             }
 
             return items[number - 1];
+        }
+
+        /// <summary>
+        /// A tab chosen: as the phone's tab fragments do, the tab left disappears and the tab
+        /// shown appears.
+        /// </summary>
+        private static void SelectTab(TabbedPage tabbed, Page tab)
+        {
+            var left = tabbed.CurrentPage;
+            if (left == tab)
+            {
+                return;
+            }
+
+            ((IPageController)left)?.SendDisappearing();
+            tabbed.CurrentPage = tab;
+            ((IPageController)tab).SendAppearing();
         }
 
         /// <summary>
@@ -323,12 +347,6 @@ namespace Headless
         private string Render()
         {
             var view = new ScreenText();
-            Exception error;
-            while (HeadlessForms.Errors.TryDequeue(out error))
-            {
-                view.Line("error: " + Describe(error));
-            }
-
             _menu = null;
             var application = Application.Current;
             if (application?.MainPage == null)
@@ -401,7 +419,7 @@ namespace Headless
                         foreach (var child in tabbed.Children)
                         {
                             var tab = child;
-                            view.Add("tab: " + Name(tab) + (tab == tabbed.CurrentPage ? " *" : ""), () => tabbed.CurrentPage = tab);
+                            view.Add("tab: " + (string.IsNullOrWhiteSpace(tab.Title) ? Name(tab) : tab.Title) + (tab == tabbed.CurrentPage ? " *" : ""), () => SelectTab(tabbed, tab));
                         }
 
                         page = tabbed.CurrentPage;
@@ -915,21 +933,29 @@ namespace Headless
 
         public void Line(string text)
         {
-            _lines.Add(text);
+            _lines.Add(OneLine(text));
         }
 
         public void Add(string text, Action tap, Action<string> type = null, string question = null, Func<string, bool> answer = null)
         {
             Items.Add(new ScreenItem { Text = text, Tap = tap, Type = type, Question = question, Answer = answer });
-            _lines.Add("[" + Items.Count + "] " + text);
+            _lines.Add("[" + Items.Count + "] " + OneLine(text));
         }
 
         /// <summary>
-        /// Forgets the lines and items (errors excepted) and the pages passed.
+        /// A text of several lines is printed on one, its lines joined by " / ".
+        /// </summary>
+        private static string OneLine(string text)
+        {
+            return string.Join(" / ", (text ?? "").Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None).Select(l => l.Trim()).Where(l => l.Length > 0));
+        }
+
+        /// <summary>
+        /// Forgets the lines, items and pages passed (a popup covers them).
         /// </summary>
         public void Clear()
         {
-            _lines.RemoveAll(l => !l.StartsWith("error: ", StringComparison.Ordinal));
+            _lines.Clear();
             Items = new List<ScreenItem>();
             Pages.Clear();
         }

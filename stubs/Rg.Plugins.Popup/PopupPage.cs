@@ -35,6 +35,14 @@ namespace Rg.Plugins.Popup.Pages
         {
         }
 
+        /// <summary>
+        /// The back key: false lets the popup close, true keeps it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
+
         internal void SendAppearingAnimationEnd()
         {
             OnAppearingAnimationEnd();
