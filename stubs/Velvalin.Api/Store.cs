@@ -964,7 +964,7 @@ namespace Velvalin.Api
                     }
                 }
                 var type = Texte(retag, "type_retag");
-                var numero = NouvelleOperation(compte, id, xml, $"retag type {type}: {string.Join(",", boucles)}");
+                var numero = NouvelleOperation(compte, id, xml, $"retag type {type}, facturation {facturation}: {string.Join(",", boucles)}");
                 foreach (var boucle in boucles)
                 {
                     _commandesRetag.Add(new CommandeRetag { Boucle = boucle, Type = type, Date = DateTime.Now, Operateur = compte.Operateur });
@@ -1279,6 +1279,7 @@ namespace Velvalin.Api
         {
             lock (Verrou)
             {
+                Console.WriteLine($"sale intention {affaire.Id}: {compte.Operateur} sent {affaire.DealState}");
                 var vendeur = affaire.SellerId ?? affaire.Party_seller;
                 var acheteur = affaire.BuyerId ?? affaire.Party_buyer;
                 affaire.AuthorId = affaire.AuthorId ?? compte.Operateur;

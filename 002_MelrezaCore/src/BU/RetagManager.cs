@@ -225,7 +225,7 @@ namespace Melreza.Core.BU
                             movement.NotificationId = operationNumber.ToString();
                             movement.TransmitState = TransmitState.CONFIRMED;
 
-                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(message: $"{AppResources.AlertRetagCommandBPSend}{movement.NotificationId}");
+                            await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(message: string.Format(AppResources.AlertRetagCommandBPSend, movement.NotificationId));
 
                         }
                         else

@@ -382,8 +382,12 @@ namespace SyneRex.CoreShared.Common.Enum
             Sent,
             Unknown,
             Validated,
-            Waiting,
-            warning,
+            /// <summary>
+            /// Same value as Created: a new declaration is made Waiting and the operations-waiting
+            /// centre lists the Created ones.
+            /// </summary>
+            Waiting = Created,
+            warning = Validated + 1,
             /// <summary>
             /// Same value as Error: the birth manager writes ERROR and the readers test Error.
             /// </summary>
@@ -405,27 +409,12 @@ namespace SyneRex.CoreShared.Common.Enum
             Dechargement,
             TransportRequest,
             All,
-            Death,
             Entree,
-            ExportDeBovinsDEsiSynchro,
-            ExportDeBovinsE49Synchro,
-            FoodChain,
             InconnuLue,
             IntroductionDeBovinsII62Synchro,
-            MortalityOlympusSynchro,
-            Mouvement,
             MovementIN05Synchro,
             NONE,
             None,
-            Normal,
-            Sanitrace,
-            Slaughter,
-            SlaughterhouseExportDeBovinsI14Synchro,
-            SortieParAbattage,
-            SortieParCessionTemporaire,
-            SortieParMortalite,
-            SortieParVente,
-            TradingTrader,
             /// <summary>
             /// The exit types that the exit page builds its notification from. Each has the value of
             /// the exit-type button name that SelectTypeSortie parses (SortieNormale, SortieDeces,
@@ -434,7 +423,27 @@ namespace SyneRex.CoreShared.Common.Enum
             MovementNC = SortieNormale,
             MovementND = SortieDeces,
             FoodChainNA = SortieAbattoir,
-            FoodChainNC = SortieNegociantAvecICA
+            FoodChainNC = SortieNegociantAvecICA,
+            /// <summary>
+            /// The same four exits under the names that the exit summary, the complementary screen,
+            /// the complementary data and the buyer check switch on: normal, death, slaughterhouse,
+            /// dealer in that order, so each exit reaches its case there too.
+            /// </summary>
+            Normal = SortieNormale,
+            Death = SortieDeces,
+            Slaughter = SortieAbattoir,
+            TradingTrader = SortieNegociantAvecICA,
+            ExportDeBovinsDEsiSynchro = SortieNormale,
+            MortalityOlympusSynchro = SortieDeces,
+            SlaughterhouseExportDeBovinsI14Synchro = SortieAbattoir,
+            ExportDeBovinsE49Synchro = SortieNegociantAvecICA,
+            SortieParVente = SortieNormale,
+            SortieParMortalite = SortieDeces,
+            SortieParAbattage = SortieAbattoir,
+            SortieParCessionTemporaire = SortieNegociantAvecICA,
+            Mouvement = SortieDeces,
+            Sanitrace = SortieAbattoir,
+            FoodChain = SortieNegociantAvecICA
         }
         public enum OriginPere
         {
@@ -620,7 +629,6 @@ namespace SyneRex.CoreShared.Common.Enum
             NotTransmitedYet,
             PENDING,
             PendingRecept,
-            PutInCloud,
             SYNCHRONISED,
             SYNCHRONIZED,
             Sent,
@@ -643,7 +651,12 @@ namespace SyneRex.CoreShared.Common.Enum
             /// Same value as ToBeUploaded: the favourite page writes Waiting and the favourite push
             /// uploads the rows in ToBeUploaded.
             /// </summary>
-            Waiting = ToBeUploaded
+            Waiting = ToBeUploaded,
+            /// <summary>
+            /// Same value as MANUAL: the swiped deal card writes PutInCloud and the deal push
+            /// uploads the rows in MANUAL.
+            /// </summary>
+            PutInCloud = MANUAL
         }
         public enum TransportState
         {
@@ -680,7 +693,11 @@ namespace SyneRex.CoreShared.Common.Enum
             Avorton,
             MortNeBoucle,
             AVORTEMENT = Avorton,
-            AbortionApres8Mois = 4,
+            /// <summary>
+            /// The abortion of the birth buttons: the birth summary leaves out the sex and coat,
+            /// which an abortion has not, under this name.
+            /// </summary>
+            AbortionApres8Mois = Avorton,
             Avortee = Avorton,
             Avortement = 9,
             CSR = 5,
