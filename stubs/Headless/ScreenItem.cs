@@ -19,5 +19,10 @@ namespace Headless
         public string Question { get; set; }
 
         public Func<string, bool> Answer { get; set; }
+
+        /// <summary>
+        /// "swipe N direction": the view's swipe recognisers of that direction, when it has any.
+        /// </summary>
+        public Action<Xamarin.Forms.SwipeDirection> Swipe { get; set; }
     }
 }

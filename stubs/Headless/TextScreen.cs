@@ -23,7 +23,7 @@ namespace Headless
     /// </summary>
     public sealed class TextScreen
     {
-        private const string Help = "commands: tap N | type N text | back | menu | scan TEXT [QR_CODE|CODE_128] | quit";
+        private const string Help = "commands: tap N | type N text | swipe N left|right|up|down | back | menu | scan TEXT [QR_CODE|CODE_128] | offline | online | quit";
 
         private readonly Terminal _terminal;
 
@@ -31,6 +31,8 @@ namespace Headless
         private List<ScreenItem> _items = new List<ScreenItem>();
         private ZXingScannerView _scanner;
         private MasterDetailPage _menu;
+        private List<Page> _shown = new List<Page>();
+        private bool _moved;
 
         public TextScreen(Terminal terminal)
         {
@@ -96,7 +98,9 @@ namespace Headless
                 }
 
                 var screen = OnUi(Render) ?? "(the app is busy)";
-                if (_terminal.NextDialog() != null)
+                // Pages that appeared or disappeared in Render may still be loading what they
+                // show: settle and look again.
+                if (_terminal.NextDialog() != null || _moved)
                 {
                     continue;
                 }
@@ -149,6 +153,10 @@ namespace Headless
                     return true;
                 case "quit":
                     return false;
+                case "offline":
+                case "online":
+                    AirplaneMode.Set(command == "offline");
+                    return true;
                 case "back":
                     Do(Back);
                     return true;
@@ -201,6 +209,24 @@ namespace Headless
                     return true;
                 case "scan":
                     Scan(words.Skip(1).ToArray());
+                    return true;
+                case "swipe":
+                    var swiped = Item(words);
+                    SwipeDirection direction;
+                    if (swiped == null)
+                    {
+                        return true;
+                    }
+
+                    if (swiped.Swipe == null || words.Length < 3 || !Enum.TryParse(words[2].Trim(), true, out direction))
+                    {
+                        _terminal.WriteLine("nothing to swipe at " + words[1] + " (swipe N left|right|up|down)");
+                    }
+                    else
+                    {
+                        Do(() => swiped.Swipe(direction));
+                    }
+
                     return true;
                 default:
                     _terminal.WriteLine(Help);
@@ -363,6 +389,7 @@ namespace Headless
                 HeadlessForms.Enable(modal);
             }
 
+            Appear(modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage);
             var under = Resolve(modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage, view);
             var popups = PopupNavigation.Instance.PopupStack;
             if (popups.Count > 0)
@@ -384,6 +411,34 @@ namespace Headless
 
             Publish(view);
             return view.ToString();
+        }
+
+        /// <summary>
+        /// What the device's renderers do: the pages that come on screen (the top modal or main
+        /// page down to the page shown; the detail of a menu page) appear, those that left it
+        /// disappear. Popups appear by themselves.
+        /// </summary>
+        private void Appear(Page top)
+        {
+            var shown = new List<Page>();
+            for (var page = top; page != null && !shown.Contains(page);)
+            {
+                shown.Add(page);
+                page = page is MasterDetailPage masterDetail ? masterDetail.Detail : (page as IPageContainer<Page>)?.CurrentPage;
+            }
+
+            foreach (var page in _shown.Except(shown).Reverse())
+            {
+                ((IPageController)page).SendDisappearing();
+            }
+
+            foreach (var page in shown)
+            {
+                ((IPageController)page).SendAppearing();
+            }
+
+            _moved = !shown.SequenceEqual(_shown);
+            _shown = shown;
         }
 
         private void Publish(ScreenText view)
@@ -475,6 +530,11 @@ namespace Headless
                 && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 view.Add("(tap) " + Summary(tappable) + Disabled(tappable), () => TapGestures(tappable));
+                if (tappable.GestureRecognizers.OfType<SwipeGestureRecognizer>().Any())
+                {
+                    view.Items.Last().Swipe = direction => SwipeGestures(tappable, direction);
+                }
+
                 WalkChildren(element, view, true);
                 return;
             }
@@ -489,7 +549,13 @@ namespace Headless
                     }
 
                     return;
-                case Image _:
+                case Image image:
+                    // A picture the app draws (a QR code, from a stream) is content; icons are not.
+                    if (!inside && image.Source is StreamImageSource)
+                    {
+                        view.Line("image: " + Source(image.Source));
+                    }
+
                     return;
                 case Button button:
                     view.Add("button: " + (string.IsNullOrEmpty(button.Text) ? Source(button.ImageSource) : button.Text) + Disabled(button),
@@ -724,6 +790,22 @@ namespace Headless
             foreach (var tap in single.Any() ? single : taps.Take(1))
             {
                 tap.SendTapped(view);
+            }
+        }
+
+        /// <summary>
+        /// The swipe recognisers of the view for that direction, as the finger's swipe fires them.
+        /// </summary>
+        private static void SwipeGestures(View view, SwipeDirection direction)
+        {
+            if (!view.IsEnabled)
+            {
+                return;
+            }
+
+            foreach (var swipe in view.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(s => s.Direction.HasFlag(direction)).ToList())
+            {
+                swipe.SendSwiped(view, direction);
             }
         }
 

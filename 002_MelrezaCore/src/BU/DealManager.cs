@@ -263,6 +263,8 @@ namespace Melreza.Core.BU
         public async Task<DealEntity> GetOne(Guid id)
         {
             var deal = await this.Repository.GetByIdAsync(id);
+            if (deal == null)
+                return null;
             deal.Buyer = await this._favoriManager.GetOne(deal.Party_buyer);
             deal.Seller = await this._favoriManager.GetOne(deal.Party_seller);
             deal.AnimalList = (await this.GetAnimal(deal.Id)).ToList();

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Autofac;
+using Melreza.Core.BU;
+using Melreza.Core.BU.Interface;
+using Melreza.Core.DAL.Repositories.Interface;
+using Melreza.Core.Models.NotificationCenterEntity;
+using SyneRex.CoreShared.Common.Enum;
+using SyneRex.CoreShared.Data;
+using SyneRex.CoreShared.DependencyInjection;
+using SyneRex.CoreShared.Managers;
+using SyneRex.CoreShared.Models;
+using Xunit;
+
+namespace Melreza.Tests
+{
+    /// <summary>
+    /// The operation centre (a deal from the API stand-in listed, summarised and swiped), the
+    /// notification centre and the server's system message.
+    /// </summary>
+    public class OperationCentreTests
+    {
+        private const string DealId = "3b7c1f0e-5a2d-4c1b-8e3f-444444444444";
+
+        [Fact]
+        public void ScannedDealIsListedSummarisedAndPushedWhenSwiped()
+        {
+            using var harness = new Harness();
+            harness.Login("jdupont", "vache123");
+            // Scanner and the deal's QR code; Opérations, Plus, Vente; the card's summary and
+            // back; the card swiped left and its action. The empty lines let the pages reload
+            // their lists as they appear.
+            var screen = harness.Run("tap 11", $"scan DealEntity|{DealId} QR_CODE", "tap 8", "", "tap 8", "tap 2",
+                "tap 2", "back", "", "swipe 2 left", "tap 2");
+
+            Assert.Contains("(tap) 01-juin-2030 | Lambert (marchand)", screen);
+            Assert.Matches(@"== \[Summary\] ==[^=]*690001[^=]*Lambert \(marchand\) BE20000001[^=]*980 €", screen);
+            Assert.Contains($"sale intention {DealId}: BE10000001 sent {Enumerator.DealState.Concrétisée}", harness.ApiOutput);
+            using var database = harness.Database();
+            Assert.Equal((int)Enumerator.TransmitState.SYNCHRONIZED, database.ExecuteScalar<int>("SELECT TransmitState FROM DealEntity WHERE Id = ?", DealId));
+        }
+
+        [Fact]
+        public void NoticeReadInItsDetailIsPushedWhenTheCentreCloses()
+        {
+            using var harness = new Harness();
+            // The bell, "more" on the first notice, Fermer, then the arrow that closes the centre.
+            var screen = harness.Login("mweber", "kuh456", "tap 2", "tap 4", "tap 3", "tap 2");
+
+            Assert.Contains("[2] (tap) 2", screen);
+            Assert.Contains("[1] (tap) Bienvenue / Willkommen | Campagne IBR\n", screen.Replace("\r", ""));
+            Assert.Contains("[2] Bienvenue dans l'application mobile. Bonne utilisation !", screen);
+            Assert.Contains("[2] (tap) 1", screen);
+            var avis = harness.Get("mweber", "kuh456", "NotificationEntity").Descendants("NotificationEntity")
+                .ToDictionary(a => a.Element("Title").Value, a => a.Element("NotificationResponseEntity")?.Element("IsRead")?.Value);
+            Assert.Equal("true", avis["Bienvenue / Willkommen"]);
+            Assert.Null(avis["Campagne IBR"]);
+        }
+
+        [Fact]
+        public void SystemMessageClosedComesBackAndApprovedDoesNot()
+        {
+            using var harness = new Harness();
+            var closed = harness.Run("type 1 mweber", "type 2 kuh456", "tap 3", "tap 6", "n");
+            var approved = harness.Run("y");
+            var after = harness.Run("");
+
+            Assert.Contains("Conditions d'utilisation", closed);
+            Assert.Contains("Conditions d'utilisation", approved);
+            Assert.DoesNotContain("Conditions d'utilisation", after);
+            Assert.Contains("[HomePageBase]", after);
+            var output = harness.ApiOutput;
+            Assert.True(output.IndexOf("BE10000002 answered ''") >= 0 && output.IndexOf("BE10000002 answered ''") < output.IndexOf("BE10000002 answered 'YES'"), output);
+        }
+
+        /// <summary>
+        /// The notice filter of the notification centre: a notice for another user, another
+        /// version or other user types is left out; blank, the username, the build version,
+        /// All and a shared type pass.
+        /// </summary>
+        [Fact]
+        public async Task NoticeFilterKeepsWhatIsMeantForThisUserTypeAndVersion()
+        {
+            var notices = new List<NotificationEntity>
+            {
+                Notice("blank"),
+                Notice("mine", user: "jdupont"),
+                Notice("other user", user: "mweber"),
+                Notice("this version", version: "1.0.100"),
+                Notice("other version", version: "9.9.9"),
+                Notice("shared type", type: Enumerator.UserType.FARM | Enumerator.UserType.VET),
+                Notice("other type", type: Enumerator.UserType.DEALR),
+                Notice("all types", type: Enumerator.UserType.All),
+            };
+            var builder = new ContainerBuilder();
+            builder.RegisterInstance(Fake.Of<IBuildNumberProvider>(("GetBuildVersion", a => "1.0.100")));
+            AppContainer.Container = builder.Build();
+            var manager = new NotificationManager(
+                Fake.Of<INotificationRepository>(("GetAllAsync", a => Task.FromResult<IEnumerable<NotificationEntity>>(notices))),
+                Fake.Of<INotificationResponseManager>(("GetByNotificationId", a => Task.FromResult(new NotificationResponseEntity()))),
+                Fake.Of<INotificationParagraphRepository>(("GetAllAsync", a => Task.FromResult(Enumerable.Empty<NotificationParagraphEntity>()))),
+                Fake.Of<INotificationSpanRepository>(("GetAllAsync", a => Task.FromResult(Enumerable.Empty<NotificationSpanEntity>()))),
+                Fake.Of<IUserManager>(("GetUser", a => Task.FromResult(new UserEntity { Username = "jdupont", UserType = Enumerator.UserType.FARM | Enumerator.UserType.OPERATOR }))));
+
+            var shown = (await manager.GetAll()).Select(n => n.Title).ToList();
+
+            Assert.Equal(new[] { "blank", "mine", "this version", "shared type", "all types" }, shown);
+        }
+
+        private static NotificationEntity Notice(string title, string user = "", string version = "", Enumerator.UserType type = 0)
+        {
+            return new NotificationEntity { Title = title, UserConcerned = user, VersionConcerned = version, UserTypeConcerned = type };
+        }
+
+        /// <summary>
+        /// An interface answered by name for the members a test names; any other member throws.
+        /// </summary>
+        public class Fake : DispatchProxy
+        {
+            private Dictionary<string, Func<object[], object>> _answers;
+
+            public static T Of<T>(params (string Member, Func<object[], object> Answer)[] answers)
+            {
+                var fake = Create<T, Fake>();
+                ((Fake)(object)fake)._answers = answers.ToDictionary(a => a.Member, a => a.Answer);
+                return fake;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                return _answers.TryGetValue(method.Name, out var answer) ? answer(args) : throw new NotSupportedException(method.Name);
+            }
+        }
+    }
+}
