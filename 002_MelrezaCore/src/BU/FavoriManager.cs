@@ -297,15 +297,16 @@ namespace Melreza.Core.BU
 
         /// <summary>
         /// Chooses the server search by the shape of the query. The herd search is tried only when
-        /// either user type is PRODUCTEUR. Every other query goes to the operator search or the
-        /// name search. Any exception is reported to App Center and gives an empty list.
+        /// either user type is FARM, the farmer of the type pickers. Every other query goes to the
+        /// operator search or the name search. Any exception is reported to App Center and gives an
+        /// empty list.
         /// </summary>
         public async Task<List<FavoriEntity>> Search(string query, Enumerator.UserType userType, Enumerator.UserType userType2)
         {
             try
             {
                 ResponseEntity<FavoriEntity> response = new ResponseEntity<FavoriEntity>();
-                if (userType == Enumerator.UserType.PRODUCTEUR || userType2 == Enumerator.UserType.PRODUCTEUR)
+                if (userType == Enumerator.UserType.FARM || userType2 == Enumerator.UserType.FARM)
                 {
                     // The ref call may change the query, so every later use sees the rewritten
                     // value.

@@ -38,5 +38,10 @@ namespace Melreza.Core.BU.Interface
         Task<FavoriEntity> SearchForOne(string numeroOperateur);
 
         Task<bool> Download();
+
+        /// <summary>
+        /// Sends the favourites with their herds, sites and vehicles.
+        /// </summary>
+        Task<bool> Push();
     }
 }
