@@ -19,6 +19,13 @@ namespace Melreza.Host
         {
             // A pipe or a file plays the user: its lines are echoed on the screen.
             var terminal = new Terminal(Console.In, Console.Out, Console.IsInputRedirected);
+            // MELREZA_OFFLINE=1: the phone starts in airplane mode (the app's start runs before
+            // the "offline" command can be read).
+            if (Environment.GetEnvironmentVariable("MELREZA_OFFLINE") == "1")
+            {
+                AirplaneMode.Set(true);
+            }
+
             Start(terminal);
             new TextScreen(terminal).Run();
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Xam.Plugin.Connectivity package: CrossConnectivity, network state and reachability read from this machine.
+// Stand-in for the Xam.Plugin.Connectivity package: CrossConnectivity, network state and reachability read from this machine and the device stand-in's airplane mode.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,12 @@ namespace Plugin.Connectivity
     public static class CrossConnectivity
     {
         public static IConnectivity Current { get; } = new ConnectivityImplementation();
+
+        /// <summary>
+        /// The phone's airplane mode (set by the device stand-in): no connection, no connection
+        /// type, no host reachable.
+        /// </summary>
+        public static bool Offline { get; set; }
     }
 
     /// <summary>
@@ -40,7 +46,7 @@ namespace Plugin.Connectivity
         /// </summary>
         public async Task<bool> IsRemoteReachable(string host, int port = 80, int msTimeout = 5000)
         {
-            if (string.IsNullOrWhiteSpace(host))
+            if (string.IsNullOrWhiteSpace(host) || CrossConnectivity.Offline)
             {
                 return false;
             }
@@ -67,7 +73,7 @@ namespace Plugin.Connectivity
 
         private static IEnumerable<NetworkInterface> InterfacesActives()
         {
-            return NetworkInterface.GetAllNetworkInterfaces().Where(i => i.OperationalStatus == OperationalStatus.Up
+            return CrossConnectivity.Offline ? Enumerable.Empty<NetworkInterface>() : NetworkInterface.GetAllNetworkInterfaces().Where(i => i.OperationalStatus == OperationalStatus.Up
                 || (i.NetworkInterfaceType == NetworkInterfaceType.Loopback && i.OperationalStatus == OperationalStatus.Unknown));
         }
     }

@@ -65,7 +65,8 @@ namespace Rg.Plugins.Popup.Services
         }
 
         /// <summary>
-        /// Does nothing when no popup is shown.
+        /// Throws when no popup is shown, as the package does: callers that may have been pushed
+        /// as an ordinary page catch it and pop the page instead.
         /// </summary>
         public Task PopAsync(bool animate = true)
         {
@@ -75,7 +76,7 @@ namespace Rg.Plugins.Popup.Services
                 page = _pile.LastOrDefault();
                 if (page == null)
                 {
-                    return Task.CompletedTask;
+                    throw new System.IndexOutOfRangeException("There is not page in PopupStack");
                 }
                 _pile.RemoveAt(_pile.Count - 1);
             }

@@ -1,4 +1,4 @@
-// Stand-in for the Xamarin.Essentials package: Connectivity, read from this machine's network interfaces.
+// Stand-in for the Xamarin.Essentials package: Connectivity, read from this machine's network interfaces and the device stand-in's airplane mode.
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -15,6 +15,24 @@ namespace Xamarin.Essentials
         private static readonly object _verrou = new object();
         private static EventHandler<ConnectivityChangedEventArgs> _connectivityChanged;
         private static SynchronizationContext _contexte;
+        private static bool _offline;
+
+        /// <summary>
+        /// The phone's airplane mode (set by the device stand-in): no network access. A change
+        /// raises ConnectivityChanged, as on the phone.
+        /// </summary>
+        public static bool Offline
+        {
+            get => _offline;
+            set
+            {
+                if (_offline != value)
+                {
+                    _offline = value;
+                    NetworkAvailabilityChanged(null, null);
+                }
+            }
+        }
 
         public static NetworkAccess NetworkAccess
         {
@@ -22,7 +40,7 @@ namespace Xamarin.Essentials
             {
                 bool interfaceActive = NetworkInterface.GetAllNetworkInterfaces().Any(i => i.OperationalStatus == OperationalStatus.Up
                     || (i.NetworkInterfaceType == NetworkInterfaceType.Loopback && i.OperationalStatus == OperationalStatus.Unknown));
-                return interfaceActive ? NetworkAccess.Internet : NetworkAccess.None;
+                return interfaceActive && !_offline ? NetworkAccess.Internet : NetworkAccess.None;
             }
         }
 
