@@ -562,8 +562,9 @@ namespace Melreza.Core.BU
 
         public async Task<bool> IsConnected()
         {
-            // Success here tells whether the stored token is still accepted by the server.
-            return (await ApiClient.Connect<ResponseEntity<string>>("/IsMyTokenLidget/QuestionMark")).Success;
+            // Success here tells whether the stored token is still accepted by the server; a
+            // refused token (401) or no answer gives no response at all.
+            return (await ApiClient.Connect<ResponseEntity<string>>("/IsMyTokenLidget/QuestionMark"))?.Success == true;
         }
 
         #endregion
