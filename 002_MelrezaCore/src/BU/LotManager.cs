@@ -411,7 +411,7 @@ namespace Melreza.Core.BU
             // are before relinking.
             foreach (var melreza in lot.MelrezaList)
             {
-                var melrezaInLocalDB = await _melrezaManager.Get(melreza.Id);
+                var melrezaInLocalDB = (await _melrezaManager.Query("Id = ?", new object[] { melreza.Id })).FirstOrDefault();
                 if (melrezaInLocalDB == null)
                 {
                     success = success & await _melrezaManager.InsertOrUpdate(melreza);

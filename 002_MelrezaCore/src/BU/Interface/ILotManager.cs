@@ -18,5 +18,10 @@ namespace Melreza.Core.BU.Interface
 
         Task<List<LotEntity>> GetAllNotInQuarantine();
         Task<bool> Download();
+
+        /// <summary>
+        /// Sends the lots with their animals, and the deleted ones.
+        /// </summary>
+        Task<bool> Push();
     }
 }

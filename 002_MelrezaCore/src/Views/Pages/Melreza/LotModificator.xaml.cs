@@ -289,7 +289,7 @@ namespace Melreza.Core.Views.Pages.Melreza
 
                     // Sync to the server runs after navigation, so the user is not kept waiting on
                     // the network.
-                    await _lotManager.Push(null, null, null);
+                    await _lotManager.Push();
                 }
             }
             catch (Exception ex)
@@ -527,7 +527,7 @@ namespace Melreza.Core.Views.Pages.Melreza
                     await Navigation.PopAsync();
 
                     //Sync
-                    await _lotManager.Push(null, null, null);
+                    await _lotManager.Push();
                 }
             }
             catch (Exception ex)
