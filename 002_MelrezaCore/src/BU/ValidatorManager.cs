@@ -249,8 +249,10 @@ namespace Melreza.Core.BU
                 }
             }
 
-            // The death-date check runs for every birth type except Mort.
+            // The death-date check runs for every birth type except Mort and a live birth, which
+            // has no death date.
             if (notification.TypeNaissance != TypeNaissance.Mort
+                && notification.TypeNaissance != TypeNaissance.NaissanceNormale
                 && !await _animalNotificationValidatorService.IsDTH_DTEValid(notification))
             {
                 if (ValidationResult.IsValid)

@@ -69,8 +69,12 @@ namespace SyneRex.CoreShared.Common.Enum
             Saillie = 1,
             Insemination = 2,
             Manuel = 3,
-            Artificielle = 4,
-            Naturelle = 5,
+            /// <summary>
+            /// Same values as Insemination and Saillie: the father page writes those and the birth
+            /// summary titles the sire by these.
+            /// </summary>
+            Artificielle = Insemination,
+            Naturelle = Saillie,
             PereInconnu = 6,
         }
         public enum BoxUsed

@@ -145,12 +145,13 @@ namespace Melreza.Core.Views.Pages.Birth
                     }
 
                     // With no insemination found, the page preselects unknown father when
-                    // InscriptionHB is false. The handler is detached during the change and the
-                    // result text stays empty.
+                    // InscriptionHB is false, and records it (a twin copies it). The handler is
+                    // detached during the change and the result text stays empty.
                     if (!this._naissanceList.Last().ComplementaryDataList[0].InscriptionHB)
                     {
                         PereInconnu.Toggled -= PereInconnu_Toggled;
                         PereInconnu.IsToggled = true;
+                        this._naissanceList.Last().ComplementaryDataList[0].OriginePere = Enumerator.MelrezaOriginPere.PereInconnu;
                         PereInconnu.Toggled += PereInconnu_Toggled;
                     }
                 }

@@ -189,9 +189,9 @@ namespace Melreza.Core.Views.Pages.Birth
             // Death Date
             if (notification.TypeNaissance == TypeNaissance.NaissanceMort)
             {
-                // For a stillbirth, the death date row uses the birth date.
+                // For a stillbirth, the death date row shows the death date entered.
                 foldableButton.Add(BuildStackForDataWithTitle(
-                    AppResources.LabelDateDeces, melreza.DateNaissance.ToString("dd-MMM-yyyy")));
+                    AppResources.LabelDateDeces, melreza.DateDeces.ToString("dd-MMM-yyyy")));
             }
 
             // Mother Button Number
@@ -270,6 +270,12 @@ namespace Melreza.Core.Views.Pages.Birth
                     UserDialogs.Instance.Alert(AppResources.AlertDontForgetConnectToInternetNaissance);
                 }
 
+                // Each notification carries the number of calves declared together.
+                foreach(AnimalNotification animalNotification in _notificationList)
+                {
+                    animalNotification.ANM_CNT = _notificationList.Count;
+                }
+
                 // Check data consistency.
                 bool check = true;
 
@@ -296,16 +302,8 @@ namespace Melreza.Core.Views.Pages.Birth
                 // If still no error
                 if (check)
                 {
-                    // After a successful save the page returns to the root first. ANM_CNT is then
-                    // set on the same notification objects in memory, and it equals the number of
-                    // notifications in this summary.
+                    // After a successful save the page returns to the root.
                     await Navigation.PopToRootAsync(true);
-
-                    // add ANM_CNT in notifications 
-                    foreach(AnimalNotification animalNotification in _notificationList)
-                    {
-                        animalNotification.ANM_CNT = _notificationList.Count;
-                    }
                 }
             }
             catch (Exception exception)
