@@ -689,7 +689,7 @@ namespace Velvalin.Api
                     Id = numero,
                     SanitelId = "S" + numero,
                     NotificationId = notification,
-                    Status = Enumerator.CeriseXmlStatus.Success,
+                    Status = Enumerator.CeriseXmlStatus.Accepted,
                     Summary = resume,
                     SentDate = DateTime.Now,
                     ErrorCount = 0,

@@ -111,6 +111,51 @@ namespace Melreza.Tests
             Assert.Equal(new[] { "blank", "mine", "this version", "shared type", "all types" }, shown);
         }
 
+        [Fact]
+        public void SentBirthAndExitAreListedWithTheirProcessingStateAndOpenTheirSummary()
+        {
+            using var harness = new Harness();
+            harness.Login("jdupont", "vache123");
+            var screen = harness.Run(
+                // A normal birth of BE51234509's calf (BirthTests), then a normal exit of
+                // BE51234501 to Weber (ExitTests), each sent from the home page.
+                "tap 3", "tap 2", "1", "tap 3", "tap 2", "tap 5", "", "tap 6", "2", "tap 7", "4", "tap 8", "2", "tap 9", "4509",
+                "tap 13", "tap 4", "tap 28", "tap 7", "tap 8", "wait:Numéro d'opération:: 700001",
+                "tap 5", "tap 2", "tap 2", "tap 1", "", "tap 3", "4501", "tap 2", "tap 1", "type 4 Weber", "tap 8", "y",
+                "tap 8", "tap 6", "1", "tap 8", "tap 8", "wait:Numéro d'opération:: 700002",
+                // Opérations and the Sorties tab fetch the states; Naissance shows its state (the
+                // tabs move one down), the birth's summary and back; Sorties, the exit's summary.
+                "tap 8", "tap 6", "tap 5", "tap 5", "back", "tap 7", "tap 5");
+
+            Assert.Contains("GET /CeriseXmlStatusEntity/700001/", harness.ApiOutput);
+            Assert.Contains("GET /CeriseXmlStatusEntity/700002/", harness.ApiOutput);
+            Assert.Matches(@"Opérations 700001 / Opération Sanitel S700001\s+\[4\] Approuvé par Sanitrace", screen);
+            Assert.Matches(@"Opérations 700002 / Opération Sanitel S700002\s+\[4\] Approuvé par Sanitrace", screen);
+            Assert.Matches(@"== \[Summary\] ==[^=]*Résumé naissance[^=]*BE10000001-0101[^=]*BE5123 \| 4511 \|[^=]*Mère \| BE51234509", screen);
+            Assert.Matches(@"== \[Summary\] ==[^=]*Sortie vers un autre éleveur[^=]*700002[^=]*Martin Weber BE10000002", screen);
+        }
+
+        [Fact]
+        public void TransportTabAndPurchaseViewListTheDealsWhereIAmTransporterOrBuyer()
+        {
+            using var harness = new Harness();
+            harness.Login("jdupont", "vache123");
+            // Both deals' QR codes scanned; Opérations, Transport, its card's summary and back;
+            // Plus, Achat, its card's summary.
+            var screen = harness.Run("tap 11", "scan DealEntity|3b7c1f0e-5a2d-4c1b-8e3f-666666666666 QR_CODE",
+                "tap 11", "scan DealEntity|3b7c1f0e-5a2d-4c1b-8e3f-555555555555 QR_CODE",
+                "tap 8", "tap 6", "tap 2", "back", "tap 8", "wait:PlusMenuPopup", "tap 3", "tap 2");
+
+            var transport = Regex.Match(screen, "> tap 6\n(.*?)> tap 2", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Contains("(tap) 01-août-2030 | Martin Weber", transport);
+            Assert.DoesNotContain("690002", transport);
+            Assert.Matches(@"== \[Summary\] ==[^=]*690003[^=]*Martin Weber BE10000002[^=]*Lambert \(marchand\) BE20000001[^=]*870 €", screen);
+            var achat = screen.Substring(screen.LastIndexOf("> tap 3"));
+            Assert.Contains("(tap) 01-juillet-2030 | Lambert (marchand)", achat);
+            Assert.DoesNotContain("690003", achat);
+            Assert.Matches(@"== \[Summary\] ==[^=]*690002[^=]*Lambert \(marchand\) BE20000001[^=]*Jean Dupont BE10000001[^=]*1210 €", achat);
+        }
+
         private static NotificationEntity Notice(string title, string user = "", string version = "", Enumerator.UserType type = 0)
         {
             return new NotificationEntity { Title = title, UserConcerned = user, VersionConcerned = version, UserTypeConcerned = type };
