@@ -708,7 +708,7 @@ namespace Melreza.Core.BU
         public async Task DisconnectAndPopupLogin()
         {
             // This check keeps a second login popup from stacking on one already open.
-            bool isPopupActive = PopupNavigation.Instance.PopupStack.Any(popup => popup.GetType() == typeof(PopUpLogin));
+            bool isPopupActive = PopupNavigation.PopupStack.Any(popup => popup.GetType() == typeof(PopUpLogin));
 
             if (!isPopupActive)
             {
