@@ -265,7 +265,8 @@ namespace Headless
         }
 
         /// <summary>
-        /// A picker or date: prints the choices, the next line is the answer.
+        /// A picker or date: prints the choices, the next line is the answer; an empty line
+        /// cancels, as the phone's picker dialog can be, and leaves the selection as it was.
         /// </summary>
         private void Ask(ScreenItem item)
         {
@@ -273,7 +274,7 @@ namespace Headless
             while (true)
             {
                 var answer = _terminal.ReadLine();
-                if (answer == null)
+                if (answer == null || answer.Trim().Length == 0)
                 {
                     return;
                 }
@@ -629,7 +630,7 @@ namespace Headless
                 question.AppendLine("  " + (i + 1) + ". " + choices[i]);
             }
 
-            question.Append("(number or text)");
+            question.Append("(number or text; empty line: cancel)");
             view.Add("picker " + picker.Title + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < choices.Count ? choices[picker.SelectedIndex] : "-") + Disabled(picker),
                 null, null, picker.IsEnabled ? question.ToString() : null, answer =>
                 {
@@ -648,7 +649,7 @@ namespace Headless
         private void AddDatePicker(DatePicker datePicker, ScreenText view)
         {
             view.Add("date: " + datePicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + Disabled(datePicker), null, null,
-                datePicker.IsEnabled ? "(date yyyy-MM-dd)" : null, answer =>
+                datePicker.IsEnabled ? "(date yyyy-MM-dd; empty line: cancel)" : null, answer =>
                 {
                     DateTime date;
                     if (!DateTime.TryParseExact(answer.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date)

@@ -34,8 +34,9 @@ namespace Rg.Plugins.Popup.Services
     }
 
     /// <summary>
-    /// A popup pushed takes the application as parent (so its alerts reach the screen) and appears;
-    /// a popup popped disappears and leaves the application. Nothing is animated.
+    /// A popup pushed takes the main page as parent, as the package's platform does (so its
+    /// Navigation reaches the app's pages) and appears; a popup popped disappears and leaves it.
+    /// Nothing is animated.
     /// </summary>
     internal class PopupNavigationImpl : IPopupNavigation
     {
@@ -58,7 +59,7 @@ namespace Rg.Plugins.Popup.Services
             {
                 _pile.Add(page);
             }
-            page.Parent = Application.Current;
+            page.Parent = Application.Current.MainPage;
             page.SendAppearing();
             page.SendAppearingAnimationEnd();
             return Task.CompletedTask;

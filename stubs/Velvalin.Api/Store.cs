@@ -532,11 +532,15 @@ namespace Velvalin.Api
             }
         }
 
+        /// <summary>
+        /// The animal, in the herd when one is given: its full id, or the herd number a tag's
+        /// barcode carries (no "BE", no suffix), which stands for the herds that share it.
+        /// </summary>
         public MelrezaEntity UnBovin(Compte compte, string boucle, string troupeau = null)
         {
             lock (Verrou)
             {
-                var bovin = _bovins.FirstOrDefault(b => b.Id == boucle && (troupeau == null || b.NumeroDeTroupeau == troupeau));
+                var bovin = _bovins.FirstOrDefault(b => b.Id == boucle && (troupeau == null || b.NumeroDeTroupeau == troupeau || b.NumeroDeTroupeau.StartsWith("BE" + troupeau + "-")));
                 return bovin == null ? null : VueBovin(bovin, compte);
             }
         }

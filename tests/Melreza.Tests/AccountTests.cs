@@ -69,6 +69,21 @@ namespace Melreza.Tests
         }
 
         [Fact]
+        public void RefusedTokenCancelledLogsOutOntoTheLoginPage()
+        {
+            using var harness = new Harness();
+            var screen = harness.RunRestartingApi(
+                new[] { "type 1 mweber", "type 2 kuh456", "tap 3", "tap 6", "wait:Conditions d'utilisation", "y", "wait:Synchronisation terminée", "wait:[HomePageBase]" },
+                "menu", "tap 3", "wait:[PopUpLogin]", "tap 5");
+            // The stand-in has stopped too: a user still logged in would open on the home page.
+            var restart = harness.Run();
+
+            Assert.StartsWith("== [LoginPage]", screen.Substring(screen.LastIndexOf("\n== ") + 1));
+            Assert.Contains("[LoginPage]", restart);
+            Assert.DoesNotContain("[HomePageBase]", restart);
+        }
+
+        [Fact]
         public void TutorialAfterTheFirstLoginIsSteppedThroughAndCleared()
         {
             using var harness = new Harness();

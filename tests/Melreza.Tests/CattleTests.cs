@@ -81,18 +81,20 @@ namespace Melreza.Tests
             using var harness = new Harness();
             harness.Login("jdupont", "vache123");
             var screen = harness.Run(
-                // Scanner: an own animal's barcode, then the QR code of another herd's animal
-                "tap 11", "scan 056051234507 CODE_128", "scan |BE61234503|2022-04-01|R|MAL|MEAT|BE61234501|1|F|I|BE10000002-0101|", "n",
+                // Scanner: an own animal's barcode with its herd part, one of another operator's
+                // herd with the same herd part, then the QR code of another herd's animal
+                "tap 11", "scan BE51234507    3110000001 CODE_128", "scan BE71234501    3110000001 CODE_128", "scan |BE61234503|2022-04-01|R|MAL|MEAT|BE61234501|1|F|I|BE10000002-0101|", "n",
                 // the second one's file and status, then a quarantine lot of both
                 "tap 6", "tap 2", "back", "tap 8", "", "");
 
-            Assert.Contains("GET /MelrezaEntity/GetOne/BE51234507", harness.ApiOutput);
+            Assert.Contains("GET /MelrezaEntity/GetOne/BE51234507/10000001", harness.ApiOutput);
+            Assert.Contains("GET /MelrezaEntity/GetOne/BE71234501/10000001", harness.ApiOutput);
             Assert.Contains("[ScannerMenu]", screen);
             Assert.Contains("GET /MelrezaEntity/GetOne/BE61234503", harness.ApiOutput);
             Assert.Contains("GET /StatusEntity/MelrezaEntity/BE61234503", harness.ApiOutput);
             Assert.Contains("Ajouté", screen);
             using var database = harness.Database();
-            Assert.Equal(2, database.ExecuteScalar<int>("SELECT count(*) FROM MelrezaEntity WHERE Lot = (SELECT Id FROM LotEntity WHERE IsQuarantine = 1)"));
+            Assert.Equal(new[] { "BE51234507", "BE61234503" }, database.QueryScalars<string>("SELECT Id FROM MelrezaEntity WHERE Lot = (SELECT Id FROM LotEntity WHERE IsQuarantine = 1) ORDER BY Id"));
         }
 
         [Fact]

@@ -42,7 +42,8 @@ namespace Melreza.Tests
         public void UserWithoutBillingAccountIsStopped()
         {
             using var harness = new Harness();
-            var screen = harness.Login("mweber", "kuh456", "tap 10", "tap 2", "tap 9", "");
+            // The billing-account picker has no choice: its question is left with an empty line.
+            var screen = harness.Login("mweber", "kuh456", "tap 10", "tap 2", "tap 7", "", "tap 9", "");
 
             Assert.Contains("[RetagPage]", screen);
             Assert.Contains("Choisir une adresse de facturation pour pouvoir continuer", screen);
