@@ -133,6 +133,10 @@ namespace Melreza.Tests
             Assert.Matches(@"Opérations 700002 / Opération Sanitel S700002\s+\[4\] Approuvé par Sanitrace", screen);
             Assert.Matches(@"== \[Summary\] ==[^=]*Résumé naissance[^=]*BE10000001-0101[^=]*BE5123 \| 4511 \|[^=]*Mère \| BE51234509", screen);
             Assert.Matches(@"== \[Summary\] ==[^=]*Sortie vers un autre éleveur[^=]*700002[^=]*Martin Weber BE10000002", screen);
+            // Opened from the history, the sent birth's summary has no "Suivant" to send it again.
+            var births = Regex.Matches(screen.Substring(screen.IndexOf("> tap 8", screen.IndexOf("700002"))), @"== \[Summary\] ==[^=]*Résumé naissance[^=]*");
+            Assert.NotEmpty(births);
+            Assert.All(births, summary => Assert.DoesNotContain("Suivant", summary.Value));
         }
 
         [Fact]

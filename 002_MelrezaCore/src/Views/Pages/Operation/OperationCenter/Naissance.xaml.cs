@@ -132,7 +132,7 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
                 // Matches the tapped button by ObjectId, which is the notification Id passed to
                 // its constructor.
                 var item = _naissanceList.Find(mov => mov.Id == (sender as ContentButtonPage).ObjectId);
-                await Navigation.PushAsync(new Pages.Birth.Summary(new List<AnimalNotification>() { item }));
+                await Navigation.PushAsync(new Pages.Birth.Summary(new List<AnimalNotification>() { item }, false));
             }
             catch (Exception)
             {
