@@ -183,8 +183,8 @@ namespace SyneRex.CoreShared.Api
                     {
                         if (method == Enumerator.Method.PUT)
                         {
-                            // PUT is always sent with no body; content is ignored for this verb.
-                            response = await client.PutAsync(CreateRequest(objectType, index), null);
+                            // PUT sends the prepared content, or no body when content is null.
+                            response = await client.PutAsync(CreateRequest(objectType, index), httpContent);
                         }
                         else if (method == Enumerator.Method.POST)
                         {
