@@ -55,8 +55,12 @@ namespace SyneRex.CoreShared.Common.Enum
             }
             catch (Exception)
             {
-                // On a parse failure, the sum read so far is returned instead of an exception.
-                Debugger.Break();
+                // On a parse failure, the exception is passed on to the caller.
+                if (Debugger.IsAttached)
+                {
+                    Debugger.Break();
+                }
+                throw;
             }
             return result;
         }
