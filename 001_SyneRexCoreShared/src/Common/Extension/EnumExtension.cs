@@ -137,10 +137,9 @@ namespace SyneRex.CoreShared.Common.Extension
                     break;
             }
 
-            // Registered is 3, so this test is true for any value with bit 1 or 2 set. That
-            // includes Unknown (1), Created (2), Refused (5) and others, and it overrides the
-            // switch result for them.
-            if ((input & DealState.Registered) != 0)
+            // Registered is 3, so this test is true only for values with both bit 1 and bit 2
+            // set, and it overrides the switch result for them.
+            if ((input & DealState.Registered) == DealState.Registered)
             {
                 stateVisual.Text = null;
                 stateVisual.Image = "waitingbluegreen.png";
