@@ -35,7 +35,7 @@ namespace SyneRex.CoreShared.Common.Extension
                 // return false.
                 var value = input.Split('@');
                 string[] value2 = value[1].Split('.');
-                return value.Length == 2 && value2.Length == 2 && !string.IsNullOrWhiteSpace(value2[1]);
+                return value.Length == 2 && !string.IsNullOrWhiteSpace(value[0]) && value2.Length >= 2 && !string.IsNullOrWhiteSpace(value2[value2.Length - 1]);
             }
             catch (Exception)
             {
