@@ -31,19 +31,19 @@ namespace SyneRex.CoreShared.Common
                     switch (countryCode.ToUpper())
                     {
                         case "AT":
-                            // Cuts out the character at body index 5 and joins the rest. For
-                            // "AT123456789" the body "123456789" becomes "12345789".
-                            fullIDCode = fullIDCode.Substring(0, 5) + fullIDCode.Substring(6);
-                            // Reads index 6 of the shortened body. The shortened body is one
-                            // character shorter than the original.
+                            // Reads the check digit at index 6 of the original body.
                             checkCode = int.Parse(fullIDCode[6].ToString());
+                            // Cuts out the character at body index 6 and joins the rest. For
+                            // "AT123456789" the body "123456789" becomes "12345689". The
+                            // shortened body is one character shorter than the original.
+                            fullIDCode = fullIDCode.Substring(0, 6) + fullIDCode.Substring(7);
                             break;
                         case "BE":
                         case "LU":
-                            // Drops the first body character, then takes the new first character
-                            // as the check digit.
-                            fullIDCode = fullIDCode.Substring(1);
+                            // Takes the first body character as the check digit, then drops it
+                            // from the body.
                             checkCode = int.Parse(fullIDCode[0].ToString());
+                            fullIDCode = fullIDCode.Substring(1);
                             break;
                         case "PT":
                         case "CY":
@@ -446,9 +446,8 @@ namespace SyneRex.CoreShared.Common
                     }
                 }
 
-                // With no fold back, a remainder of 0 gives 10, which can never equal a single
-                // digit, so such tags are always rejected.
-                check = 10 - check % 10;
+                // A remainder of 0 gives 10, which is folded back to 0 to stay a single digit.
+                check = (10 - check % 10) % 10;
 
                 if (tags[9].ToString().Equals(check.ToString()))
                 {
@@ -703,8 +702,8 @@ namespace SyneRex.CoreShared.Common
                         }
 
                         // Outside the ranges, the weights are 3,1 alternately. A remainder of 0
-                        // gives 10, which never matches.
-                        check = 10 - check % 10;
+                        // gives 10, which is folded back to 0.
+                        check = (10 - check % 10) % 10;
                     }
 
                     if (tags[11].ToString().Equals(check.ToString()))
