@@ -54,7 +54,10 @@ namespace SyneRex.CoreShared.Data
                         || (Device.RuntimePlatform == Device.Android && info.Version <
                             config.DatabaseAndroidChangeVersion))
                     {
-                        await DropDatabase();
+                        if (await DropDatabase() < 0)
+                        {
+                            return false;
+                        }
                         info.Version = currentVersion;
                         info.AppVersion = currentVersion;
                     }
@@ -138,7 +141,7 @@ namespace SyneRex.CoreShared.Data
             {
                 await AppContainer.Container.Resolve<IAppCenterEventHandlerService>()
                     .PostExceptionAsync(error);
-                return 0;
+                return -1;
             }
         }
     }
