@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -22,6 +23,8 @@ namespace SyneRex.CoreShared.Managers
 		[XmlArray("ToDelete")]
 		public List<TPrimaryKey> ToDelete { get; set; }
 
+		private static readonly Dictionary<Type, XmlSerializer> Serializers = new Dictionary<Type, XmlSerializer>();
+
 		public string ToXML()
 		{
 			var ms = new MemoryStream();
@@ -29,17 +32,25 @@ namespace SyneRex.CoreShared.Managers
 			// string must be read before the block ends.
 			using (new StreamWriter(ms))
 			{
-				XmlAttributeOverrides attrOverrides = new XmlAttributeOverrides();
-				XmlAttributes rootAttributes = new XmlAttributes
+				XmlSerializer xs;
+				lock (Serializers)
 				{
-					XmlRoot = new XmlRootAttribute("BaseSyncInput"),
-				};
+					if (!Serializers.TryGetValue(GetType(), out xs))
+					{
+						XmlAttributeOverrides attrOverrides = new XmlAttributeOverrides();
+						XmlAttributes rootAttributes = new XmlAttributes
+						{
+							XmlRoot = new XmlRootAttribute("BaseSyncInput"),
+						};
 
-				// Forces the root element to "BaseSyncInput" for every generic closing, instead of
-				// the serializer's name for the constructed type.
-				attrOverrides.Add(GetType(), rootAttributes);
+						// Forces the root element to "BaseSyncInput" for every generic closing, instead of
+						// the serializer's name for the constructed type.
+						attrOverrides.Add(GetType(), rootAttributes);
 
-				var xs = new XmlSerializer(GetType(), attrOverrides);
+						xs = new XmlSerializer(GetType(), attrOverrides);
+						Serializers[GetType()] = xs;
+					}
+				}
 				xs.Serialize(ms, this);
 				return ToString(ms);
 			}
