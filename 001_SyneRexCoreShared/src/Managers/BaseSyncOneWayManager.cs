@@ -42,9 +42,12 @@ namespace SyneRex.CoreShared.Managers
 				// Any failure, including a null response or null lists, is caught below and
 				// reported as an unsuccessful result with the exception message.
 				BaseSyncOneWayOutput<TEntity, TPrimaryKey> result = await ApiClient.Connect<BaseSyncOneWayOutput<TEntity, TPrimaryKey>>(!string.IsNullOrEmpty(apiUrl) ? apiUrl : (!string.IsNullOrEmpty(BasePullUrl) ? BasePullUrl : typeof(TEntity).Name), method: Method.POST, content: dataStream);
-				await Repository.InsertOrUpdateAll(result.Inserted);
-				await Repository.InsertOrUpdateAll(result.Updated);
-				await Repository.DeleteAll(result.DeletedIds);
+				if (result.Success)
+				{
+					await Repository.InsertOrUpdateAll(result.Inserted);
+					await Repository.InsertOrUpdateAll(result.Updated);
+					await Repository.DeleteAll(result.DeletedIds);
+				}
 				return result;
 			}
 			catch (Exception ex)
