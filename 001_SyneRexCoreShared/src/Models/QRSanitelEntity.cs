@@ -55,9 +55,9 @@ namespace SyneRex.CoreShared.Models
             var deserialize = JsonConvert.SerializeObject(this);
             // Non-string JSON values would fail here. A null property becomes a null value.
             var dictionnary = JsonConvert.DeserializeObject<Dictionary<string, string>>(deserialize);
-            // Uri.EscapeDataString throws on a null value, so every property must be set.
+            // A null value is written as an empty string, since Uri.EscapeDataString throws on null.
             // Aggregate with no seed throws on an empty sequence.
-            var values = dictionnary.Select(kvp => kvp.Key.ToString() + "=" + Uri.EscapeDataString(kvp.Value)).Aggregate((p1, p2) => p1 + "&" + p2);
+            var values = dictionnary.Select(kvp => kvp.Key.ToString() + "=" + Uri.EscapeDataString(kvp.Value ?? string.Empty)).Aggregate((p1, p2) => p1 + "&" + p2);
 
             return values;
         }
