@@ -77,10 +77,11 @@ namespace SyneRex.CoreShared.Service
 			// throws, because Dictionary.Add rejects duplicate keys.
 			_currentAccount.Properties.Add("AesKey", keys[0]);
 			_currentAccount.Properties.Add("IVKey", keys[1]);
-			// Both keys are stored in one account object under both service ids, so each entry
-			// also carries the login value it was created with.
-			await SecureStorage.SetAsync("AesKey", JsonConvert.SerializeObject(new List<Account> { _currentAccount }));
-			await SecureStorage.SetAsync("IVKey", JsonConvert.SerializeObject(new List<Account> { _currentAccount }));
+			// Both keys are stored in one account object under both service ids; that object holds
+			// only the keys and the username, not the login value.
+			var keyAccount = new Account(_currentAccount.Username, new Dictionary<string, string> { { "AesKey", keys[0] }, { "IVKey", keys[1] } });
+			await SecureStorage.SetAsync("AesKey", JsonConvert.SerializeObject(new List<Account> { keyAccount }));
+			await SecureStorage.SetAsync("IVKey", JsonConvert.SerializeObject(new List<Account> { keyAccount }));
 		}
 
 		public async Task<string> GetToken(string userName)
