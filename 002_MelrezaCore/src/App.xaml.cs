@@ -72,10 +72,14 @@ namespace Melreza.Core
             }
             catch (Exception e)
             {
-	            // Any failure during startup is only reported here; MainPage may stay unset. If
-	            // the failure came from building the container, this resolve runs against a
-	            // container that may not exist.
-	            AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(e);
+	            // Any failure during startup is reported here when a container exists, and the
+	            // normal login page is shown if no page was set.
+	            AppContainer.Container?.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(e);
+
+	            if (MainPage == null)
+	            {
+		            MainPage = new Views.Pages.Accueil.NavigationSeed(new Views.Pages.LoginPage(false));
+	            }
             }
         }
 
