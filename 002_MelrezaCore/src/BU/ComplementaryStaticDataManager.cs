@@ -159,6 +159,7 @@ namespace Melreza.Core.BU
                 data.VitaliteList = (await _vitaliteRepository.GetAllAsync()).ToList();
 
                 data.ColostrumOrigin = (await _originRepository.GetAllAsync()).ToList();
+                data.ColostrumCommentaire = (await _colostrumCommentaireRepository.GetAllAsync()).ToList();
                 data.ColostrumConservation = (await _colostrumConservationRepository.GetAllAsync()).ToList();
                 data.ColostrumDelay = (await _colostrumDelaiRepository.GetAllAsync()).ToList();
                 data.ColostrumQuantite = (await _colostrumQuantiteRepository.GetAllAsync()).ToList();
