@@ -381,7 +381,7 @@ namespace Melreza.Core.BU
                 }
                 // Runs on the rewritten query, so the prefix added above counts. It checks the
                 // eight characters after the two letters.
-                return SearchQueryStartWith2Letter(query) && Tools.IsStringNumeric(query.Substring(2, 8));
+                return SearchQueryStartWith2Letter(query) && query.Length >= 10 && Tools.IsStringNumeric(query.Substring(2, 8));
             }
             return false;
         }
