@@ -88,7 +88,7 @@ namespace Melreza.Core.BU
         {
             // The enum is written as its integer value, which is how it is compared in the table.
             string filter = $"SELECT * FROM MelrezaEntity WHERE Provenance = {(int)provenance}";
-            return (await Repository.QueryAsync(filter)).ToList();
+            return (await Repository.QueryAsync(filter)).Where(b => b.NumeroDeTroupeau == numeroTroupeau).ToList();
         }
 
         public async Task<List<MelrezaEntity>> GetAllWhichAreLotLess(string numTroupeau)
@@ -395,8 +395,12 @@ namespace Melreza.Core.BU
         public async Task<TroupeauEntity> GetTroupeauFromMelrezaId(string numeroBoucle)
         {
             var melreza = await Get(numeroBoucle);
-            // Throws when the animal is neither local nor downloadable, because melreza is then
-            // null.
+            // Returns null when the animal is neither local nor downloadable, because melreza is
+            // then null.
+            if (melreza == null)
+            {
+                return null;
+            }
             return await AppContainer.Container.Resolve<ITroupeauManager>().GetOne(melreza.NumeroDeTroupeau);
         }
 
