@@ -132,10 +132,12 @@ namespace Melreza.Core.BU
                     notif.PartyList = await this.GetParty(notif.Id);
                     notif.FacilityList = await this.GetFacility(notif.Id);
                     notif.AnimalList = await this.GetAnimal(notif.Id);
-                    // Needs a party with NPTP_CDE "DLR". Without one, FirstOrDefault returns null,
-                    // the exception is caught, and the whole list comes back empty.
-                    notif.Preneur =
-                        await this.GetPreneur(notif.PartyList.FirstOrDefault(p => p.NPTP_CDE == "DLR").CDE);
+                    // Preneur comes from the party with NPTP_CDE "DLR" and stays unset without one.
+                    var dlrParty = notif.PartyList.FirstOrDefault(p => p.NPTP_CDE == "DLR");
+                    if (dlrParty != null)
+                    {
+                        notif.Preneur = await this.GetPreneur(dlrParty.CDE);
+                    }
                     notif.ComplementaryDataList = await this.GetComplementaryData(notif.Id);
                     // "GetSanitraceIdFromLocalDb" is compared as a literal REF_NBR value. For any
                     // other value the status is looked up under that key.
@@ -247,12 +249,13 @@ namespace Melreza.Core.BU
         public async Task<bool> InsertOrUpdateAsync(IEnumerable<MovementNotification> entityList,
             TransmitState state = TransmitState.ToBeSent)
         {
+            var success = true;
             foreach (var item in entityList)
             {
-                await this.InsertOrUpdateAsync(item, state);
+                success &= await this.InsertOrUpdateAsync(item, state);
             }
 
-            return true;
+            return success;
         }
 
         public override async Task<bool> InsertOrUpdate(MovementNotification entity)
@@ -462,14 +465,17 @@ namespace Melreza.Core.BU
                 {
                     AppContainer.Container.Resolve<LoadingInfo>().Percent++;
                     // Each animal's passport version is checked against the SRC facility and the
-                    // movement date before sending. If no facility has NFTP_CDE "SRC",
-                    // FirstOrDefault returns null and the exception is caught below, aborting the
-                    // whole push.
-                    foreach (var animal in movement.AnimalList)
+                    // movement date before sending. If no facility has NFTP_CDE "SRC", the check
+                    // is skipped for that movement.
+                    var srcFacility = movement.FacilityList.FirstOrDefault(t => t.NFTP_CDE == "SRC");
+                    if (srcFacility != null)
                     {
-                        await _melrezaManager.CheckPassportVersionAtThisTime(animal,
-                            movement.FacilityList.FirstOrDefault(t => t.NFTP_CDE == "SRC").SNUN_CDE,
-                            movement.OCR_DTE);
+                        foreach (var animal in movement.AnimalList)
+                        {
+                            await _melrezaManager.CheckPassportVersionAtThisTime(animal,
+                                srcFacility.SNUN_CDE,
+                                movement.OCR_DTE);
+                        }
                     }
 
 
