@@ -249,9 +249,10 @@ namespace Melreza.Core.BU
 
 
 
-                    // Every request that reaches here is saved as CONFIRMED, whatever the parse
-                    // result, so it leaves the pending list.
-                    success &= await InsertOrUpdate(movement, TransmitState.CONFIRMED);
+                    // Every request that reaches here with a successful response is saved as
+                    // CONFIRMED, whatever the parse result, so it leaves the pending list; an
+                    // unsuccessful one is saved as FAILED.
+                    success &= await InsertOrUpdate(movement, Response.Success ? TransmitState.CONFIRMED : TransmitState.FAILED);
                 }
 
 
