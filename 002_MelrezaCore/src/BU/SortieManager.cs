@@ -156,9 +156,9 @@ namespace Melreza.Core.BU
             {
                 string xmlSortieResult = await ApiClient.Connect(typeof(SortieEntity).Name);
                 ResponseEntity<SortieEntity> responseEntitySortie = XmlParser<ResponseEntity<SortieEntity>>.XmlToObject(xmlSortieResult, "ResponseEntity");
-                // Server rows are saved as TRANSMIT before the loop below looks at them. Rows that
+                // Server rows are saved as COMPLETE before the loop below looks at them. Rows that
                 // the loop then changes are saved a second time.
-                var check = await InsertOrUpdateAsync(responseEntitySortie.ObjectList,Enumerator.TransmitState.TRANSMIT);
+                var check = await InsertOrUpdateAsync(responseEntitySortie.ObjectList,Enumerator.TransmitState.COMPLETE);
                 int nombrePourMoi = 0;
                 string myNumeroOperateur = (await AppContainer.Container.Resolve<IUserManager>().GetUser("CurrentUser")).Numero_Operateur;
                 bool needPushSignal = false;
@@ -287,10 +287,10 @@ namespace Melreza.Core.BU
             {
                 BaseSyncInput<SortieEntity, Guid> baseSyncInput = new BaseSyncInput<SortieEntity, Guid>();
                 // Sends the ids the user already holds, and the reply is typed as a one-way sync
-                // output. The route used is LotEntity's name.
+                // output. The route used is SortieEntity's name.
                 baseSyncInput.ExistingIds = new List<Guid>((await GetAll()).Select(lot => lot.Id));
                 string xmlContents = baseSyncInput.ToXML();
-                return await ApiClient.Connect<BaseSyncOneWayOutput<SortieEntity, string>>(typeof(LotEntity).Name, null, Enumerator.Method.PATCH, xmlContents);
+                return await ApiClient.Connect<BaseSyncOneWayOutput<SortieEntity, string>>(typeof(SortieEntity).Name, null, Enumerator.Method.PATCH, xmlContents);
             }
             catch (Exception ex)
             {
