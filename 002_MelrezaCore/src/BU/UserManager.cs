@@ -139,7 +139,7 @@ namespace Melreza.Core.BU
                     // the catch returns the no-internet response instead of logging in.
                     string versionText = APIcurrentVersion[0] + "." + APIcurrentVersion[1] + "." + APIcurrentVersion[2];
                     //Comparaison des versions theorique de l'API et version local du device
-                    if (int.Parse(deviceCurrentVersion[2]) < int.Parse(APIcurrentVersion[2]) && int.Parse(deviceCurrentVersion[1]) <= int.Parse(APIcurrentVersion[1]) && int.Parse(deviceCurrentVersion[0]) <= int.Parse(APIcurrentVersion[0]))
+                    if (int.Parse(deviceCurrentVersion[0]) < int.Parse(APIcurrentVersion[0]) || (int.Parse(deviceCurrentVersion[0]) == int.Parse(APIcurrentVersion[0]) && (int.Parse(deviceCurrentVersion[1]) < int.Parse(APIcurrentVersion[1]) || (int.Parse(deviceCurrentVersion[1]) == int.Parse(APIcurrentVersion[1]) && int.Parse(deviceCurrentVersion[2]) < int.Parse(APIcurrentVersion[2])))))
                     {
                         //Si difference on alerte l'utilisateur
                         UserDialogs.Instance.AlertAsync(messageVersion.Replace("{{n}}", "\n"), AppResources.LabelNewApplicationVersionAivalable + versionText);
@@ -286,7 +286,7 @@ namespace Melreza.Core.BU
                 user.IsCurrentUser = null;
                 await _userRepository.UpdateAsync(user);
                 await _accountStoreService.DeleteToken(user.Username, "TokenKey");
-                await _accountStoreService.DeletePwd(user.Username);
+                await _accountStoreService.DeletePwd(user.Username.ToLower());
                 // This is the same one-day value as SetSyncState(false), so the timer slows down
                 // once nobody is logged in.
                 Constant.TimerTime = 24 * 60 * 60 * 1 * 1000;
