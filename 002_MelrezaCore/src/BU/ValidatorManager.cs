@@ -426,8 +426,8 @@ namespace Melreza.Core.BU
 
         /// <summary>
         /// The result is changed in place and exceptions are caught here, not rethrown. If one
-        /// check throws, the flags and message set by earlier checks stay, and the later checks are
-        /// skipped without marking the result invalid.
+        /// check throws, the flags and message set by earlier checks stay, the later checks are
+        /// skipped and the result is marked invalid.
         /// </summary>
         private async Task CommonValidations(INotificationValidatorService validator, SanitraceNotification notification, ValidatorEntity ValidationResult)
         {
@@ -492,6 +492,8 @@ namespace Melreza.Core.BU
             }
             catch (Exception e)
             {
+                ValidationResult.IsValid = false;
+
                 #region Log
 
                 await AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(e);
