@@ -33,9 +33,10 @@ namespace Melreza.Core.Models
         /// </summary>
         public string AppCenterId { get; set; }
         /// <summary>
-        /// SQLite-net has no mapping for a list property, so this needs an Ignore attribute or a
-        /// separate table before the entity can be stored.
+        /// SQLite-net has no mapping for a list property, so it is ignored when the entity is
+        /// stored.
         /// </summary>
+        [Ignore]
         public List<ReleaseEntity> ReleaseList { get; set; }
     }
 }
