@@ -347,10 +347,8 @@ namespace Melreza.Core.Models
                         var first_split = whole_nfc_string.Split(new string[1] { split }, StringSplitOptions.None);
                         var first_splita = first_split.ToList();
                         first_splita.RemoveAt(0);
-                        // IndexOf finds the first piece equal to the last one. If an earlier field
-                        // has the same value as the last piece, that earlier field is removed
-                        // instead.
-                        first_splita.RemoveAt(first_splita.IndexOf(first_splita.Last()));
+                        // The last piece is removed by its position.
+                        first_splita.RemoveAt(first_splita.Count - 1);
 
                         Id = first_splita[0]; // r_nfc
                         DateNaissance = DateTime.ParseExact(first_splita[1], "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture); //birth_date
