@@ -60,7 +60,7 @@ namespace Melreza.Core.Models
             string Defauts = null;
             // Joins the defects with ", " and puts no separator after the last one. For
             // ["A","B","C"] the result is "A, B, C". An empty list gives null.
-            foreach (var line in Defaut)
+            foreach (var line in Defaut ?? new List<string>())
             {
                 if (Defaut.Count > 1)
                 {
