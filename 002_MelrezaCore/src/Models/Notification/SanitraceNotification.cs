@@ -311,7 +311,7 @@ namespace Melreza.Core.Models.Notification
                     // them, e.g. "3 errors :\n<first message>".
                     if (MessageList.Count > 0)
                     {
-                        appendMessage = $" :\n{MessageList[0].Description.ToString()}";
+                        appendMessage = $" :\n{MessageList[0].Description}";
                     }
                     return $"{MessageList.Count} {AppResources.GenericError}{appendMessage}";
             }
