@@ -149,9 +149,12 @@ namespace Melreza.Core.Models.Notification.SubEntity
         /// <returns>La chaine de caractère en anglais ou français. Sinon en chaine de caractère vide</returns>
         public string ComprehensiveRobe()
         {
-            // The dictionary indexer throws when the code is missing and also when it is null,
-            // rather than returning an empty string.
-            return Constant.Robe()[HRTP_CDE];
+            // A missing or null code returns an empty string.
+            if (HRTP_CDE != null && Constant.Robe().TryGetValue(HRTP_CDE, out var robe))
+            {
+                return robe;
+            }
+            return string.Empty;
         }
         /// <summary>
         /// Retourne le sexe en annonée
