@@ -100,6 +100,6 @@ namespace Melreza.Core.Models.SecurityCode
         ///<returns>
         /// Return the Query String.
         ///</returns>
-        public string ToQueryString() => Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(this)).Select(kvp => kvp.Key.ToString() + "=" + Uri.EscapeDataString(kvp.Value)).Aggregate((p1,p2) => p1 + "&" + p2);
+        public string ToQueryString() => Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(this)).Select(kvp => kvp.Key.ToString() + "=" + Uri.EscapeDataString(kvp.Value ?? string.Empty)).Aggregate((p1,p2) => p1 + "&" + p2);
     }
 }
