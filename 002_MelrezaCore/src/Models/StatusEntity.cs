@@ -76,9 +76,9 @@ namespace Melreza.Core.Models
         /// </summary>
         internal bool IsBlocked()
         {
-            // Blocked when the blocking code is "B" or the animal status is anything other than
+            // Blocked when the blocking code is "O" or the animal status is anything other than
             // "ACT"; the empty string set by the constructor therefore counts as blocked.
-            return this.BlockingStatus == "B" || this.AnimalStatus != "ACT";
+            return this.BlockingStatus == "O" || this.AnimalStatus != "ACT";
         }
 
         /// <summary>
