@@ -42,12 +42,12 @@ namespace Melreza.Core.Service
                     {
                         string first_part = new string(input.TakeWhile(c => c != ' ').ToArray());
                         string country_iso = new string(first_part.TakeWhile(c => char.IsLetter(c)).ToArray());
-                        string rest = first_part.Replace(country_iso, "");
+                        string rest = country_iso.Length > 0 ? first_part.Replace(country_iso, "") : first_part;
                         if (rest.Length > 8)
                         {
                             // Only the last eight digits are kept, e.g. "FR0012345678" gives
                             // "FR12345678".
-                            rest = new string(first_part.Replace(country_iso, "").Skip(rest.Length - 8).ToArray());
+                            rest = new string(rest.Skip(rest.Length - 8).ToArray());
                         }
                         boucle = country_iso + rest;
                         // After the first token and spaces, two more characters are dropped; a
