@@ -119,7 +119,9 @@ namespace Melreza.Core.Views.Control
             }
             remove
             {
-                // Removal bypasses _clicked, so the stored handler stays unchanged.
+                // Removing the stored handler clears _clicked so it can be added again.
+                if (value == _clicked)
+                    _clicked = null;
                 Action.Tapped -= value;
             }
         }
