@@ -153,16 +153,16 @@ namespace Melreza.Core.Views.Control
         /// The page may have been pushed either as a popup or as a normal page; if popping as a
         /// popup throws, it falls back to ordinary navigation.
         /// </summary>
-        private void BackButton_Touched(object sender, EventArgs e)
+        private async void BackButton_Touched(object sender, EventArgs e)
         {
             IsBackForGood?.Invoke(sender, e);
             try
             {
-                Navigation.PopPopupAsync();
+                await Navigation.PopPopupAsync();
             }
             catch (Exception)
             {
-                Navigation.PopAsync();
+                await Navigation.PopAsync();
             }
         }
         protected override bool OnBackButtonPressed()
@@ -175,17 +175,19 @@ namespace Melreza.Core.Views.Control
         {
             IsDone = true;
             _scanPage.IsTorchOn = false;
+            _scanPage.IsScanning = false;
             base.OnDisappearing();
         }
         protected override void OnAppearing()
         {
+            _scanPage.IsAnalyzing = true;
             _scanPage.IsScanning = true;
             base.OnAppearing();
         }
 
 		/// <summary>
 		/// Analysis is paused first so frames arriving during the awaits below are not decoded
-		/// again; the finally block always resumes it, including after an error or a closed page.
+		/// again; the finally block resumes it, including after an error, unless the page has closed.
 		/// </summary>
 		async Task ScanPage_OnScanResult(Result result)
         {
@@ -257,8 +259,11 @@ namespace Melreza.Core.Views.Control
             }
             finally
             {
-                _scanPage.IsAnalyzing = true;
-                _scanPage.IsScanning = true;
+                if (!IsDone)
+                {
+                    _scanPage.IsAnalyzing = true;
+                    _scanPage.IsScanning = true;
+                }
             }
 
         }
