@@ -52,10 +52,9 @@ namespace Melreza.Core.Views.Control
 				Delete.IsVisible = movement.DealState != DealState.Concrétisée;
 
 				SetMood();
-				// Runs on a worker thread without being awaited, so _noActionIsAvailable and the
-				// Action tap handler may still be unset when the first swipe arrives.
-				// SetNextAction marshals only the image sources to the main thread.
-				Task.Run(() => SetNextAction());
+				// Starts on the calling thread; failures are logged once the task completes.
+				// SetNextAction marshals the image sources to the main thread.
+				SetNextAction().ContinueWith(t => AppContainer.Container.Resolve<SyneRex.CoreShared.Logger.IAppCenterEventHandlerService>().PostExceptionAsync(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
 				Padding = 5;
 				HeightRequest = 84;
 
@@ -246,6 +245,10 @@ namespace Melreza.Core.Views.Control
 
         async Task SetNextAction()
         {
+            // With IsJustConsultation true, no action is offered whatever the state. Otherwise the
+            // state flag decides, so a finalised deal only bounces back on a left swipe.
+            _noActionIsAvailable = IsJustConsultation || this.DaDeal.DealState.HasFlag(DealState.Concrétisée);
+
             await Task.WhenAll(
                            OutterFrame.TranslateTo(0, 0, 250, Easing.Linear),
                             Action.FadeTo(0, 50)
@@ -269,10 +272,6 @@ namespace Melreza.Core.Views.Control
                 Action.Source = image;
                 Delete.Source = deleteSource;
             });
-
-            // With IsJustConsultation true, no action is offered whatever the state. Otherwise the
-            // state flag decides, so a finalised deal only bounces back on a left swipe.
-            _noActionIsAvailable = IsJustConsultation || this.DaDeal.DealState.HasFlag(DealState.Concrétisée);
 
             if (!IsJustConsultation)
             {
