@@ -232,12 +232,16 @@ namespace Melreza.Core.Views.CustomControls
 
         /// <summary>
         /// Looks up a coded value by Id and returns its German text when the app language is
-        /// German, otherwise the French text. A key with no matching entry gives a null entity, so
-        /// every key passed in must exist in the list.
+        /// German, otherwise the French text. A key with no matching entry is returned as is.
         /// </summary>
         private string GetLocalizedTextFromKey<TEntity>(List<TEntity> list, string key) where TEntity : IStaticDataEntity, IHasPrimaryKey<string>
         {
             var entity = list.FirstOrDefault(d => d.Id == key);
+
+            if (entity == null)
+            {
+                return key;
+            }
 
             if (_isLanguageDe)
             {
