@@ -25,19 +25,17 @@ namespace Melreza.Core.Views.CustomControls
         public event EventHandler WhenSomeOrOneHaveBeenSelected;
 
         /// <summary>
-        /// Blocks the calling thread in WaitOne until a single-select tap signals the handle, then
-        /// hands back SelectedBoucle as an already-completed task; closing any other way never
-        /// signals it, so the wait does not end that way.
+        /// Waits in WaitOne on a worker thread until a single-select tap or any close (Ok, Cancel,
+        /// back, background) signals the handle, then hands back SelectedBoucle.
         /// </summary>
         public TaskAwaiter<string> GetAwaiter()
         {
-            var tcs = new TaskCompletionSource<string>();
+            return Task.Run(() =>
+            {
+                _waitHandle?.WaitOne(); //block wait on a worker thread
 
-            _waitHandle?.WaitOne(); //block wait
-
-            tcs.TrySetResult(SelectedBoucle);
-
-            return tcs.Task.GetAwaiter(); //this is the return value after wait
+                return SelectedBoucle;
+            }).GetAwaiter(); //this is the return value after wait
         }
 
         public BoucleList(IEnumerable<string> listBoucle, bool singleSelect = true)
@@ -170,10 +168,12 @@ namespace Melreza.Core.Views.CustomControls
         private void Ok_Clicked(object sender, EventArgs e)
         {
             IsDone = true;
+            _waitHandle?.Set();
             CloseAllPopup();
         }
         protected override bool OnBackButtonPressed()
         {
+            _waitHandle?.Set();
             CloseAllPopup();
             // Returning true consumes the back press so the animated close runs instead of the
             // default pop.
@@ -185,11 +185,13 @@ namespace Melreza.Core.Views.CustomControls
         private void Close_Tapped(object sender, EventArgs e)
         {
             SelectedBoucleList.Clear();
+            _waitHandle?.Set();
             CloseAllPopup();
         }
         protected override bool OnBackgroundClicked()
         {
             SelectedBoucleList.Clear();
+            _waitHandle?.Set();
             CloseAllPopup();
             // Returning false leaves dismissal to CloseAllPopup instead of the default
             // background-tap close.
