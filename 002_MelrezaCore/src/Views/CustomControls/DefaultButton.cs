@@ -25,6 +25,7 @@ namespace Melreza.Core.Views.CustomControls
         public DefaultButton()
         {
             Init();
+            PropertyChanged += DefaultButton_PropertyChanged;
         }
 
         void Init()
