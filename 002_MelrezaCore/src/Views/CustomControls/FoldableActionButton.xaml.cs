@@ -202,7 +202,7 @@ namespace Melreza.Core.Views.CustomControls
             // can tell which animal it belongs to.
             if (string.IsNullOrWhiteSpace(customClassId))
             {
-                className = this.ObjectId.ToString();
+                className = this.ObjectId;
             }
             else
             {
