@@ -73,8 +73,8 @@ namespace Melreza.Core.Views.CustomControls
         }
 
         /// <summary>
-        /// This card never sets _cowIcon, and its trash icon stays hidden, since Init leaves
-        /// Supprimer invisible.
+        /// This card uses the gray female icon in both states, and its trash icon stays hidden,
+        /// since Init leaves Supprimer invisible.
         /// </summary>
         public FoldableButton(Animal melreza)
         {
@@ -88,7 +88,9 @@ namespace Melreza.Core.Views.CustomControls
             UpdateBorderColor(Theme.Blue);
             Prefix.TextColor = Theme.Blue;
             Suffix.TextColor = Theme.Blue;
-            TitleImage.Source = "cowfemgray.png";
+            _cowIcon = "cowfemgray.png";
+            _cowIconGray = "cowfemgray.png";
+            TitleImage.Source = _cowIcon;
         }
 
         public FoldableButton(string image, string tiltle, bool showDelete = true, Guid? objectId = null)
