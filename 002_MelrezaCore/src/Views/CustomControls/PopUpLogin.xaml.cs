@@ -27,9 +27,9 @@ namespace Melreza.Core.Views.CustomControls
             InitializeComponent();
 
             _userManager = AppContainer.Container.Resolve<IUserManager>();
-            // FillLogins runs in the background, so Login and Password may still be empty when the
+            // FillLogins runs asynchronously, so Login and Password may still be empty when the
             // popup first appears.
-            Task.Run(() => FillLogins());
+            Device.BeginInvokeOnMainThread(() => _ = FillLogins());
             InitVisual();
         }
 
