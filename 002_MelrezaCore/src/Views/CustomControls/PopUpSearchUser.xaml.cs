@@ -68,9 +68,9 @@ namespace Melreza.Core.Views.CustomControls
 
 		private async void SearchText_EnterKey(object sender, EventArgs args)
 		{
-			// Throws if Text is null. The query needs at least 4 characters; anything shorter only
+			// Null text counts as empty. The query needs at least 4 characters; anything shorter only
 			// shows the help panel.
-			if (SearchText.Text.Length > 3)
+			if ((SearchText.Text?.Length ?? 0) > 3)
 			{
 				try
 				{
@@ -88,8 +88,9 @@ namespace Melreza.Core.Views.CustomControls
 					{
 						// Each type in the list is searched separately, passing that type as both
 						// arguments. The cap of 10 applies per type, so three types can give up to
-						// 30 buttons. Results are added to the existing list and never cleared, so
-						// repeated searches pile up earlier matches and can repeat them.
+						// 30 buttons. The list is emptied first, so a new search drops earlier
+						// results.
+						_ListFavori.Clear();
 						foreach (var userType in _userTypeList)
 						{
 							_ListFavori.AddRange((await _favoriManager.Search(SearchText.Text, userType, userType)).Distinct().GroupBy(fav => fav.NumeroOperateur).Select(f => f.FirstOrDefault()).Take(10).ToList());
