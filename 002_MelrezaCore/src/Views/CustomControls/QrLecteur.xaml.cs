@@ -40,6 +40,7 @@ namespace Melreza.Core.Views.CustomControls
 		/// Counts distinct animals only, because duplicates by Id are not added to MelrezaList.
 		/// </summary>
 		private int _nombreDeQrScanned;
+		private bool _isHandlingResult;
 		private IMelrezaManager _melrezaManager;
 		public object Result { get; set; }
 		/// <summary>
@@ -116,6 +117,11 @@ namespace Melreza.Core.Views.CustomControls
 
 		private async Task ScanPage_OnScanResult(Result result)
 		{
+			if (_isHandlingResult)
+			{
+				return;
+			}
+			_isHandlingResult = true;
 			try
 			{
 				// Pausing analysis while a result is handled keeps later frames from starting
@@ -189,6 +195,7 @@ namespace Melreza.Core.Views.CustomControls
 				// still shown.
 				_scanPage.IsAnalyzing = true;
 				_scanPage.IsScanning = true;
+				_isHandlingResult = false;
 			}
 		}
 
