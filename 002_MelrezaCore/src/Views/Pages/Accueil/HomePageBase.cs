@@ -75,6 +75,8 @@ namespace Melreza.Core.Views.Pages.Accueil
 
         private bool _allowedToPushPopupAllNotification;
 
+        private Task _systemMessageTask;
+
         private readonly IBadgerService _badgerService;
         #endregion
 
@@ -103,7 +105,7 @@ namespace Melreza.Core.Views.Pages.Accueil
             DrawIcon();
             // Fire-and-forget, so the constructor does not wait for the network. When offline,
             // getSystemMessage does nothing.
-            _ = Task.Run(async () => await getSystemMessage());
+            _systemMessageTask = Task.Run(async () => await getSystemMessage());
 
         }
         /// <summary>
@@ -124,16 +126,31 @@ namespace Melreza.Core.Views.Pages.Accueil
                 if (CrossConnectivity.Current.IsConnected && await AppContainer.Container.Resolve<IUserManager>().IsConnected())
                 {
                     // The four managers push at the same time. The system message is only fetched
-                    // once all of them have completed, and an exception from any one of them ends
-                    // this block before the flag is restored.
-                    await Task.WhenAll(
-                        AppContainer.Container.Resolve<IMovementNotificationManager>().Push(),
-                        AppContainer.Container.Resolve<IFoodChainNotificationManager>().Push(),
-                        AppContainer.Container.Resolve<IRetagManager>().Push(),
-                        AppContainer.Container.Resolve<IAnimalNotificationManager>().Push()
-                    );
+                    // once all of them have completed, and an exception from any one of them is
+                    // reported without ending this block.
+                    try
+                    {
+                        await Task.WhenAll(
+                            AppContainer.Container.Resolve<IMovementNotificationManager>().Push(),
+                            AppContainer.Container.Resolve<IFoodChainNotificationManager>().Push(),
+                            AppContainer.Container.Resolve<IRetagManager>().Push(),
+                            AppContainer.Container.Resolve<IAnimalNotificationManager>().Push()
+                        );
+                    }
+                    catch (Exception ex)
+                    {
+                        await AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
+                    }
 
-                    await getSystemMessage();
+                    if (_systemMessageTask != null)
+                    {
+                        await _systemMessageTask;
+                        _systemMessageTask = null;
+                    }
+                    else
+                    {
+                        await getSystemMessage();
+                    }
                 }
 
                 AppContainer.Container.Resolve<LoadingInfo>().IsLoading = willKeepOnLoading;
