@@ -80,6 +80,10 @@ namespace Melreza.Core.Views.Pages.Birth
 			// The tag stock is reloaded on every appearance from the herd of the current
 			// declaration, replacing the list built in the constructor.
 			_allMyBoucle = await troupeauManager.GetBoucle(_naissanceList.Last().FacilityList[0].SNUN_CDE);
+			if (_naissanceList.Count > 1)
+			{
+				_allMyBoucle.Remove(_naissanceList[0].AnimalList[0].REF_NBR);
+			}
             base.OnAppearing();
         }
 
@@ -411,7 +415,11 @@ namespace Melreza.Core.Views.Pages.Birth
 					// The herd-history lookup is tried only when the device is online.
 					if (numeroBoucle != null && CrossConnectivity.Current.IsConnected)
                     {
-						melrezaFound = await _melrezaManager.WasMotherPartOfThisHerdAtThisTime(numeroBoucle, _naissanceList.Last().FacilityList[0].SNUN_CDE, _naissanceList.Last().AnimalList[0].BTH_DTE) == true ? melrezaFound : null;
+						melrezaFound = await _melrezaManager.WasMotherPartOfThisHerdAtThisTime(numeroBoucle, _naissanceList.Last().FacilityList[0].SNUN_CDE, _naissanceList.Last().AnimalList[0].BTH_DTE) == true ? numeroBoucle : null;
+						if (melrezaFound != null)
+						{
+							return melrezaFound;
+						}
                     }
 					if (melrezaFound == null)
 					{
