@@ -100,9 +100,8 @@ namespace Melreza.Core.Views.Pages.Birth
 
             PromptResult result = await UserDialogs.Instance.PromptAsync(AppResources.LabelEntrezLePoids, okText: AppResources.BoutonOk, cancelText: AppResources.GenericCancel, placeholder: button.Text, inputType: InputType.Number);
 
-            // When any check fails, the label goes back to its default, but the typed text is
-            // still stored on the entity, including non-numeric or empty text. The Length check
-            // expects PromptResult.Text to be non-null.
+            // When any check fails, the label goes back to its default and the stored weight is
+            // cleared. The Length check expects PromptResult.Text to be non-null.
             if (result.Text.Length > 0 && int.TryParse(result.Text, out var poids) && result.Ok && poids > 0)
             {
                 Poids.Text = result.Text + " Kg";
@@ -113,7 +112,7 @@ namespace Melreza.Core.Views.Pages.Birth
             {
                 Poids.Text = AppResources.LabelPoids;
                 NormalItOUt(Poids);
-                _complementaryDataEntity.Poids = result.Text;
+                _complementaryDataEntity.Poids = null;
             }
         }
 
@@ -137,7 +136,7 @@ namespace Melreza.Core.Views.Pages.Birth
 
             PromptResult result = await UserDialogs.Instance.PromptAsync(AppResources.LabelEntrezPerimThoracique, okText: AppResources.BoutonOk, cancelText: AppResources.GenericCancel, placeholder: button.Text, inputType: InputType.Number);
             // This works the same way as the weight prompt: text that doesn't pass the checks is
-            // still stored after the label is reset.
+            // not stored, and the value is cleared when the label is reset.
             if (result.Text.Length > 0 && int.TryParse(result.Text, out var perim) && result.Ok && perim > 0)
             {
                 PerimThoracique.Text = result.Text + " Cm";
@@ -148,7 +147,7 @@ namespace Melreza.Core.Views.Pages.Birth
             {
                 PerimThoracique.Text = AppResources.LabelPerimThoracique;
                 NormalItOUt(PerimThoracique);
-                _complementaryDataEntity.PerimThoracique = result.Text;
+                _complementaryDataEntity.PerimThoracique = null;
             }
         }
 
@@ -217,12 +216,13 @@ namespace Melreza.Core.Views.Pages.Birth
 
             if (!string.IsNullOrWhiteSpace(response) && response != AppResources.GenericCancel)
             {
-                // The switch matches the raw French list text; German choices fall to the default
-                // branch and show as picked. Conservation only applies to colostrum from the
-                // mother or from another mother in the herd. Every origin clears the stored
+                // The switch matches the French text of the chosen entry in either language; an
+                // unknown choice falls to the default branch and shows as picked. Conservation
+                // only applies to colostrum from the mother or from another mother in the herd. Every origin clears the stored
                 // conservation, so a value from an earlier origin can't survive a change of
                 // origin.
-                switch (response)
+                var originFr = _complementaryStaticData.ColostrumOrigin.FirstOrDefault(d => d.TextFr == response || d.TextDe == response)?.TextFr ?? response;
+                switch (originFr)
                 {
                     case "Mère":
                         Origine.Text = AppResources.LabelColostrumOriginFieldMother;
@@ -248,12 +248,12 @@ namespace Melreza.Core.Views.Pages.Birth
                         _complementaryDataEntity.ColostrumConservation = null;
                         Conservation.Text = AppResources.LabelConservation;
                         break;
-                    // Unlike the other branches, this one leaves the conservation button text
-                    // unchanged.
+                    // Like the other branches, this one resets the conservation button text.
                     default:
                         Origine.Text = response;
                         Conservation.IsEnabled = false;
                         _complementaryDataEntity.ColostrumConservation = null;
+                        Conservation.Text = AppResources.LabelConservation;
                         break;
                 }
                 GreyItOUt(Origine);
@@ -393,9 +393,8 @@ namespace Melreza.Core.Views.Pages.Birth
             {
                 Commentaire.Text = AppResources.LabelColostrumCommentaire;
                 NormalItOUt(Commentaire);
-                // When the prompt is cancelled or left blank, the entity takes the prompt text as
-                // it stands, not a cleared value.
-                _complementaryDataEntity.ColostrumCommentaire = result.Text;
+                // When the prompt is cancelled or left blank, the stored comment is cleared.
+                _complementaryDataEntity.ColostrumCommentaire = null;
             }
         }
 
@@ -436,10 +435,14 @@ namespace Melreza.Core.Views.Pages.Birth
                     // The chosen defect labels are matched against both the French and German
                     // texts, so the stored ids stay correct whatever the display language. For
                     // example, picking two defects whose ids are 3 and 7 stores "3|7", in list
-                    // order. If nothing is picked, Defaut keeps whatever value it already had.
+                    // order. If nothing is picked, Defaut is cleared.
                     _complementaryDataEntity.Defaut = string.Join("|",
                     _complementaryStaticData.DefautList.Where(l => DefaultSelectedList.Contains(l.TextFr) || DefaultSelectedList.Contains(l.TextDe))
                     .Select(d => d.Id));
+                }
+                else
+                {
+                    _complementaryDataEntity.Defaut = null;
                 }
 
                 // The entity is only added when the birth has no complementary data yet. Going
