@@ -171,11 +171,14 @@ namespace Melreza.Core.Views.Pages.Birth
             {
                 if (this.PereInconnu.IsToggled)
                 {
-                    // Turning the other switches off fires their handlers. Because their IsToggled
-                    // is now false, those handlers fall through to ResetFatherForm, which can also
-                    // clear this switch and the stored origin.
+                    // The other switches are turned off with their handlers detached, so their
+                    // ResetFatherForm does not clear this switch and the stored origin.
+                    this.Saillie.Toggled -= Saillie_Toggled;
+                    this.Insemination.Toggled -= Insemination_Toggled;
                     this.Saillie.IsToggled = false;
                     this.Insemination.IsToggled = false;
+                    this.Saillie.Toggled += Saillie_Toggled;
+                    this.Insemination.Toggled += Insemination_Toggled;
                     this.Result.Text = Localisation.AppResources.LabelPereInconnu;
                     this._naissanceList.Last().ComplementaryDataList[0].OriginePere = Enumerator.MelrezaOriginPere.PereInconnu;
                     this._naissanceList.Last().ComplementaryDataList[0].NumeroPere = null;
@@ -194,7 +197,9 @@ namespace Melreza.Core.Views.Pages.Birth
                 {
                     // Switching one origin on turns the other two off, so at most one stays on.
                     this.PereInconnu.IsToggled = false;
+                    this.Insemination.Toggled -= Insemination_Toggled;
                     this.Insemination.IsToggled = false;
+                    this.Insemination.Toggled += Insemination_Toggled;
 
                     MelrezaEntity melreza = await this.PopBoucleOrNameInput(false);
 
@@ -232,6 +237,7 @@ namespace Melreza.Core.Views.Pages.Birth
             }
             catch (Exception)
             {
+                this.ResetFatherForm();
             }
             finally
             {
@@ -357,6 +363,7 @@ namespace Melreza.Core.Views.Pages.Birth
             }
             catch (Exception)
             {
+                this.ResetFatherForm();
             }
             finally
             {
