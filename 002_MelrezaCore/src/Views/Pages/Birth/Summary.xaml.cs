@@ -332,7 +332,7 @@ namespace Melreza.Core.Views.Pages.Birth
                     {
                         // Each check runs one notification after another. success is combined with
                         // &= so that a single false result suppresses the confirmation toast.
-                        var getAllNotification = new Task(async () =>
+                        var getAllNotification = Task.Run(async () =>
                         {
                             success &= await _animalNotificationManager.Check4Update(notification.REF_NBR, notification.Id);
                         }, tokenSource.Token);
