@@ -58,7 +58,7 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
                 Icon = "vente40.png";
                 NavigationPage.SetTitleIcon(this, "vente40.png");
                 Title = AppResources.LabelNewDeclaration + " " + AppResources.LabelAchat;
-                DateDeAchat.Text = _notification.SaleDate.ToString("dddd dd-MMMM-yyyy HH:mm");
+                DateDeAchat.Text = _notification?.SaleDate.ToString("dddd dd-MMMM-yyyy HH:mm");
 
                 InitVisual();
                 _userTypeDestinataireList = new List<UserType>();
@@ -183,7 +183,7 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
 
         private void Init(List<MelrezaEntity> melrezaList)
         {
-            foreach (var melreza in melrezaList)
+            foreach (var melreza in melrezaList.ToList())
             {
                 if (melreza.TransportId == Guid.Empty)
                 {
@@ -205,8 +205,12 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
                 MelrezaEntity melreza = await _melrezaManager.DownloadOne(boucle, troupeau);
 
 
-                // Seller must already be set. Every caller that reaches this method first refuses
-                // to continue when no seller is chosen.
+                // Seller must already be set, otherwise the animal cannot be matched to a herd.
+                if (_notification.Seller == null)
+                {
+                    await UserDialogs.Instance.AlertAsync(AppResources.LabelPickVendeur);
+                    return false;
+                }
                 var isFound = _notification.Seller.TroupeauList.Where(t => t.Id == melreza?.NumeroDeTroupeau).Count();
                 if (melreza != null && isFound == 0)
                 {
@@ -506,8 +510,10 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
                                 AppResources.GenericCancel, null, null, all.ToArray());
 
                 var theChosenFacility = result;
-                // The action sheet returns the cancel text when the user cancels. That text is not
-                // blank, so it would flow through here as a facility id.
+                // The action sheet returns the cancel text when the user cancels, and then no
+                // facility is chosen.
+                if (string.IsNullOrWhiteSpace(theChosenFacility) || theChosenFacility == AppResources.GenericCancel)
+                    return null;
                 return theChosenOne.TroupeauList.FirstOrDefault(t => t.Id.Contains(theChosenFacility))?.Id ?? theChosenFacility;
             }
 
@@ -595,9 +601,9 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
                 return false;
             }
 
-            if (_notification.Buyer == null)
+            if (_notification.Seller == null)
             {
-                UserDialogs.Instance.AlertAsync(AppResources.LabelPleasePickDestinationFacility);
+                UserDialogs.Instance.AlertAsync(AppResources.LabelPickVendeur);
                 return false;
             }
 
@@ -926,6 +932,7 @@ namespace Melreza.Core.Views.Pages.Deal.Purchase
                         if (await notificationAlreadyExist(caller.Boucle))
                         {
                             await UserDialogs.Instance.AlertAsync(AppResources.AlertDealNotifAlreadyExist + " : " + caller.Boucle);
+                            waitHandle.Set();
                             return;
                         }
 
