@@ -55,10 +55,18 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
                 Icon = "vente40.png";
                 NavigationPage.SetTitleIcon(this, "vente40.png");
                 Title = AppResources.LabelNewDeclaration + " " + AppResources.LabelVente;
+                _userTypeDestinataireList = new List<UserType>();
+                _me = Task.Run(() => { return AppContainer.Container.Resolve<IUserManager>().GetUser("CurrentUser"); })
+                   .Result;
+                _melrezaManager = AppContainer.Container.Resolve<IMelrezaManager>();
+                _favoriManager = AppContainer.Container.Resolve<IFavoriManager>();
+                _vehiculeManager = AppContainer.Container.Resolve<IVehiculeManager>();
+                _myTruckList = Task.Run(() => { return this._vehiculeManager.GetAllFromUser("currentUser"); }).Result;
+                _melrezaList = new List<MelrezaEntity>();
+                InitDeal();
+                EnFonctionDuChargementSource();
                 DateDeVente.Text = _notification.SaleDate.ToString("dddd dd-MMMM-yyyy HH:mm");
                 InitVisual();
-
-                _userTypeDestinataireList = new List<UserType>();
             }
             catch (Exception ex)
             {
@@ -109,6 +117,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
             }
             catch (Exception ex)
             {
+                AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
             }
         }
 
@@ -133,12 +142,14 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
                     ;
                 // Without a herd passed in, the first herd whose operator number matches the
                 // current user is used.
-                _troupeau = mesTroupeau.FirstOrDefault().Id;
+                _troupeau = mesTroupeau.FirstOrDefault()?.Id;
             }
 
             // The animals that can be searched by tag are reloaded from the current herd each time
             // the page appears. RechercherBtn_Clicked searches this list.
-            this._availableMelreza = await this._melrezaManager.GetAllByTroupeau(_troupeau);
+            this._availableMelreza = _troupeau == null
+                ? new List<MelrezaEntity>()
+                : await this._melrezaManager.GetAllByTroupeau(_troupeau);
 
             base.OnAppearing();
         }
@@ -364,7 +375,7 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         {
             try
             {
-                var melreza = _melrezaList
+                var melreza = _notification.AnimalList
                       .FirstOrDefault(bov => bov.Id == ((Image)sender).ClassId);
                 AddOrRemoveMelreza(melreza);
             }
@@ -497,6 +508,10 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
                             null,
                             null,
                             all);
+                if (string.IsNullOrEmpty(theChosenFacility) || theChosenFacility == AppResources.GenericCancel)
+                {
+                    return null;
+                }
                 // The picked text is mapped back to the herd id that contains it, in the same way
                 // as the single-candidate case.
                 return theChosenOne.TroupeauList.FirstOrDefault(t => t.Id.Contains(theChosenFacility))?.Id ?? theChosenFacility;
@@ -998,8 +1013,10 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         {
             var autoPopup = new BluetoothScanningPopup(false);
             autoPopup.HasScannedSomething += BluetoothScanningPopup_HasScannedSomething;
-            // Only the first tap pushes the Bluetooth popup, because _isScanning is set after the
-            // push. The handler is still attached to each new popup instance.
+            autoPopup.Disappearing += (s, a) => _isScanning = false;
+            // Only one Bluetooth popup is open at a time, because _isScanning is set after the
+            // push and cleared when the popup closes. The handler is still attached to each new
+            // popup instance.
             if (!_isScanning)
             {
                 await Navigation.PushPopupAsync(autoPopup);
