@@ -54,8 +54,9 @@ namespace Melreza.Core.Views.Pages.Login
             }
             catch (Exception ex)
             {
-                // An exception here is only reported; the menu is never opened, so the user stays
-                // on the splash page.
+                // An exception here is reported and a notice is shown; the menu is never opened, so
+                // the user stays on the splash page.
+                UserDialogs.Instance.Toast(AppResources.AlertErreurServeur, new TimeSpan(0, 0, 5));
                 await AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
             }
             finally
@@ -91,10 +92,13 @@ namespace Melreza.Core.Views.Pages.Login
                         _progress.Title = AppResources.AlertChargementDesBovins + " (" + troupeau.MelrezaList.Count + ")";
                         _progress.PercentComplete += 10;
                     }
+                    else
+                    {
+                        successfullyGotAllMelreza = false;
+                    }
                 }
             }
-            // successfullyGotAllMelreza is never set false, so only a failed herd download shows the
-            // notice.
+            // A failed herd list download or any failed animal download shows the notice.
             if ((successfullyGotAllMelreza == false) || (responseEntityTroupeau.Success == false))
             {
                 // The notice stays for 5 seconds.
