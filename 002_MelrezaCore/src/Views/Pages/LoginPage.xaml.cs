@@ -345,6 +345,7 @@ namespace Melreza.Core.Views.Pages
             {
                 await AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
                 UserDialogs.Instance.HideLoading();
+                SwitchView(true);
             }
             finally 
             {
@@ -445,11 +446,11 @@ namespace Melreza.Core.Views.Pages
         /// <summary>
         /// Fires for both entries and lowercases only the username; setting Text raises TextChanged
         /// again, but the second pass leaves the text unchanged, so it stops there. A null
-        /// LoginTxt.Text would throw here.
+        /// LoginTxt.Text is left as null.
         /// </summary>
         void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            LoginTxt.Text = LoginTxt.Text.ToLower();
+            LoginTxt.Text = LoginTxt.Text?.ToLower();
         }
 
         async void IForgotMyPassword_Tapped(object sender, EventArgs e)
