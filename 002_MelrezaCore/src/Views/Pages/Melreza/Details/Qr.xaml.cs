@@ -76,26 +76,25 @@ namespace Melreza.Core.Views.Pages.Melreza.Details
                     {
                         var imageStream = _barcodeService.ConvertImageStream(urlContent, 720, 720);
 
-                        // Starting the code image at zero scale and opacity lets the later ScaleTo
-                        // and FadeTo grow it in from nothing.
-                        QrImage.Scale = 0;
-                        QrImage.Opacity = 0;
-
-                        // GenerateQr runs via Task.Run, so these animation calls start off the
-                        // main thread; only the visibility and source swap below is marshalled
-                        // back.
-                        await Task.WhenAll(WaitImage.ScaleTo(0, 500), WaitImage.FadeTo(0, 500));
-                        Device.BeginInvokeOnMainThread(() =>
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
+                            // Starting the code image at zero scale and opacity lets the later ScaleTo
+                            // and FadeTo grow it in from nothing.
+                            QrImage.Scale = 0;
+                            QrImage.Opacity = 0;
+
+                            // GenerateQr runs via Task.Run, so the property changes and animations
+                            // are marshalled back to the main thread.
+                            await Task.WhenAll(WaitImage.ScaleTo(0, 500), WaitImage.FadeTo(0, 500));
                             WaitImage.IsVisible = false;
                             // The factory returns the same stream each time, so the image source
                             // can read it only once; a reload after it is consumed gets an
                             // exhausted stream.
                             QrImage.Source = ImageSource.FromStream(() => imageStream);
                             QrImage.IsVisible = true;
-                        });
 
-                        await Task.WhenAll(QrImage.ScaleTo(1, 500), QrImage.FadeTo(1, 500));
+                            await Task.WhenAll(QrImage.ScaleTo(1, 500), QrImage.FadeTo(1, 500));
+                        });
                     }
                     else
                     {
@@ -119,7 +118,14 @@ namespace Melreza.Core.Views.Pages.Melreza.Details
             }
             catch (Exception ex)
             {
-                // Rethrowing from the Task.Run body leaves the fault unobserved by OnAppearing.
+                // Rethrowing from the Task.Run body leaves the fault unobserved by OnAppearing,
+                // so the error message is shown first.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    WaitText.Text = AppResources.AlertQRnotAivalable;
+                    loading.IsVisible = false;
+                    WaitText.TextColor = Color.Red;
+                });
                 throw;
             }
         }
