@@ -48,7 +48,7 @@ namespace Melreza.Core.Views.Pages.Melreza.Details
             StatusImmibilise.TextColor = Color.Black;
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
 
@@ -57,10 +57,16 @@ namespace Melreza.Core.Views.Pages.Melreza.Details
             if (_status == null || string.IsNullOrWhiteSpace(_status.Status))
             {
                 UserDialogs.Instance.ShowLoading();
-                // Blocks the UI thread until the download ends; running it on the pool keeps the
+                // Awaited so the UI thread stays free; running it on the pool keeps the
                 // await inside Download off the UI context.
-                _status = Task.Run(() => AppContainer.Container.Resolve<IStatusManager>().Download<MelrezaEntity>(_id))
-                    .Result;
+                try
+                {
+                    _status = await Task.Run(() => AppContainer.Container.Resolve<IStatusManager>().Download<MelrezaEntity>(_id));
+                }
+                catch (System.Exception exception)
+                {
+                    AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(exception);
+                }
             }
 
             Init();
