@@ -33,9 +33,22 @@ namespace Melreza.Core.Views.Pages.Melreza
             addLotButton.Clicked += ButtonAdd_ClickedAsync;
             Container.Children.Add(addLotButton);
 
-            // Blocks the constructor until the groups are loaded; the add button is already first
+            // Loads the groups without blocking the constructor; the add button is already first
             // in Container, so group buttons follow it.
-            _listLot = Task.Run(async () => await _lotManager.GetAll(false)).Result.ToList();
+            _ = LoadLotsAsync();
+        }
+
+        private async Task LoadLotsAsync()
+        {
+            try
+            {
+                _listLot = (await _lotManager.GetAll(false)).ToList();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+                _listLot = new List<LotEntity>();
+            }
 
             foreach (LotEntity lot in _listLot)
             {
