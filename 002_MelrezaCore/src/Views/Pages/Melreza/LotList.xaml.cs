@@ -37,7 +37,14 @@ namespace Melreza.Core.Views.Pages.Melreza
         /// </summary>
         private async void Init()
         {
-            _lotList = (await _lotManager.GetAll(false)).ToList();
+            try
+            {
+                _lotList = (await _lotManager.GetAll(false)).ToList();
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             // Clearing first lets Init run again on reload without duplicating buttons.
             Container.Children.Clear();
