@@ -509,7 +509,7 @@ namespace Melreza.Core.Views.Pages.Melreza
                 if (confirmDelete == AppResources.BoutonYes)
                 {
                     //Update de toute les bete du lot pour les mettres en lot non instancier
-                    _melrezaListToDeleteFromLot = _lot.MelrezaList;
+                    _melrezaListToDeleteFromLot.AddRange(_lot.MelrezaList);
                     if (_melrezaListToDeleteFromLot.Count > 0)
                         await _melrezaManager.DeleteLot(_melrezaListToDeleteFromLot);
 
