@@ -167,6 +167,8 @@ namespace Melreza.Core.Views.Pages.Melreza
 
             SortLastCalvingButton.Tapped -= sortByCalving;
             SortLastCalvingButton.Disapear();
+
+            SortBySexeButton.Tapped -= SortBySexe;
         }
 
         /// <summary>
@@ -179,6 +181,7 @@ namespace Melreza.Core.Views.Pages.Melreza
             SortAgebutton.Tapped += SortByAge;
             SortEarMarkButton.Tapped += sortByEarMark;
             SortLastCalvingButton.Tapped += sortByCalving;
+            SortBySexeButton.Tapped += SortBySexe;
         }
 
         /// <summary>
