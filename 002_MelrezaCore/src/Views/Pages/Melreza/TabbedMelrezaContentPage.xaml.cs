@@ -514,14 +514,21 @@ namespace Melreza.Core.Views.Pages.Melreza
         {
             // Disposing the loading dialog at the end of the using block hides it. Its cancel
             // action does nothing.
-            using (UserDialogs.Instance.Loading(AppResources.AlertPleaseWait, () => { }, AppResources.GenericCancel))
+            try
             {
-                var troupeau = await AppContainer.Container.Resolve<ITroupeauManager>().GetOneWithChildren(_numeroDeTroupeau);
-                // Hands the already loaded list to the popup, in the page's current sort order.
-                troupeau.MelrezaList = _melrezaList;
-                Navigation.PushPopupAsync(new TroupeauInfo { Troupeau = troupeau });
-                // The "s" format gives a sortable, ISO 8601-style local timestamp.
-                Analytics.TrackEvent("UserUsesTroupeauInfoFiche", new Dictionary<string, string> { { "WHEN", DateTime.Now.ToString("s") } });
+                using (UserDialogs.Instance.Loading(AppResources.AlertPleaseWait, () => { }, AppResources.GenericCancel))
+                {
+                    var troupeau = await AppContainer.Container.Resolve<ITroupeauManager>().GetOneWithChildren(_numeroDeTroupeau);
+                    // Hands the already loaded list to the popup, in the page's current sort order.
+                    troupeau.MelrezaList = _melrezaList;
+                    await Navigation.PushPopupAsync(new TroupeauInfo { Troupeau = troupeau });
+                    // The "s" format gives a sortable, ISO 8601-style local timestamp.
+                    Analytics.TrackEvent("UserUsesTroupeauInfoFiche", new Dictionary<string, string> { { "WHEN", DateTime.Now.ToString("s") } });
+                }
+            }
+            catch (Exception ex)
+            {
+                await AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
             }
         }
 
