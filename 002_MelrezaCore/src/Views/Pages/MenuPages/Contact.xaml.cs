@@ -24,6 +24,7 @@ namespace Melreza.Core.Views.Pages.MenuPages
         private IUserManager _userManager;
         private string _messageText;
         private int _imgTapCounter;
+        private bool _isClosing;
         private UserEntity user = new UserEntity();
 
         #endregion
@@ -191,6 +192,12 @@ namespace Melreza.Core.Views.Pages.MenuPages
 
         private async void CloseAllPopup()
         {
+            if (_isClosing)
+            {
+                return;
+            }
+            _isClosing = true;
+
             // Animate reports completion through a callback, so this source lets the method await
             // the shrink before the page is popped.
             var taskSource = new TaskCompletionSource<bool>();
@@ -234,6 +241,7 @@ namespace Melreza.Core.Views.Pages.MenuPages
              // A HeightRequest of -1 returns the frame to automatic sizing after an earlier close
              // shrank it to 70.
              FrameContainer.HeightRequest = -1;
+             _isClosing = false;
 
              CloseImage.Rotation = 30;
              CloseImage.Scale = 0.3;
