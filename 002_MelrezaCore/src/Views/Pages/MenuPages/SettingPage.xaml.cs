@@ -28,6 +28,7 @@ namespace Melreza.Core.Views.Pages.MenuPages
         bool _appNeedsToBeReloaded;
         string _oldCultureCode;
         bool _authenticated;
+        bool _isReset;
 
         public SettingPage()
         {
@@ -340,7 +341,7 @@ namespace Melreza.Core.Views.Pages.MenuPages
             {
                 var splited = sender.Split('@');
                 var domainSplited = splited[1].Split('.');
-                if (splited.Count() == 2 && domainSplited.Count() == 2 && !string.IsNullOrWhiteSpace(domainSplited[1]))
+                if (splited.Count() == 2 && domainSplited.Count() >= 2 && !string.IsNullOrWhiteSpace(domainSplited.Last()))
                 {
                     return true;
                 }
@@ -374,7 +375,10 @@ namespace Melreza.Core.Views.Pages.MenuPages
             {
                 UserDialogs.Instance.ShowLoading(Localisation.AppResources.AlertPleaseWait, MaskType.None);
                 this.ImageHeader.CancelAnimations();
-                await SaveNUpload();
+                if (!_isReset)
+                {
+                    await SaveNUpload();
+                }
                 base.OnDisappearing();
                 // The reload swaps the modal for a new RootPage so that pages built under the old
                 // culture are rebuilt with the new resources.
@@ -407,6 +411,7 @@ namespace Melreza.Core.Views.Pages.MenuPages
 
         async void Reset_Clicked(object sender, EventArgs e)
         {
+            _isReset = true;
             await _userManager.DeleteUser(_me);
             await Navigation.PushModalAsync(new LoginPage(false), true);
             await Navigation.PopAsync();
