@@ -78,7 +78,7 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
         {
             // Lists are loaded only the first time the page appears. Coming back from a summary
             // page reuses the same lists and buttons, so the counts and entries stay as they were
-            // first loaded, even after Send All.
+            // last loaded; Send All reloads them.
             if (firstRun)
             {
                 UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait, MaskType.Black);
@@ -145,8 +145,8 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
             // Kinds with no shown entries are skipped and do not count.
             bool isNotificationSync = true;
 
-            // Tests the lists loaded when the page first appeared, not the store, so entries
-            // created after that are not counted here.
+            // Tests the lists shown on the page, not the store, so entries created after the
+            // last load are not counted here.
             if (_notificationList.Count() == 0 && _foodChainNotificationList.Count()==0 && _naissanceList.Count()==0 && RetagList.Count() == 0)
             {
                 UserDialogs.Instance.Toast(AppResources.LabelAlertNoOperationAwaiting, TimeSpan.FromSeconds(6));
@@ -190,6 +190,32 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
             {
                 isNotificationSync &= await AppContainer.Container.Resolve<IRetagManager>().Push();
             }
+
+            _naissanceList = (await _animalNotificationManager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                                        .OrderByDescending(mv => mv.When)
+                                                                        .Take(30)
+                                                                        .ToList();
+            _notificationList = (await _movementNotificationManager.GetAllSortie()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                                                   .OrderByDescending(mv => mv.When)
+                                                                                   .Take(30)
+                                                                                   .ToList();
+            _foodChainNotificationList = (await _manager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                                  .OrderByDescending(mv => mv.When)
+                                                                  .Take(30)
+                                                                  .ToList();
+            RetagList = (await _retagManager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                      .OrderByDescending(mv => mv.When)
+                                                      .Take(30)
+                                                      .ToList();
+            NaissanceStack.Children.Clear();
+            SortieStack.Children.Clear();
+            SortieAbattoirStack.Children.Clear();
+            RetagStack.Children.Clear();
+            NaissanceStack.IsVisible = false;
+            SortieStack.IsVisible = false;
+            SortieAbattoirStack.IsVisible = false;
+            RetagStack.IsVisible = false;
+            await F5(false);
             UserDialogs.Instance.HideLoading();
 
             if (isNotificationSync)
