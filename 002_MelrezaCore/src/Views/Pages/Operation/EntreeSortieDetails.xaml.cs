@@ -105,12 +105,13 @@ namespace Melreza.Core.Views.Pages.Operation
             if (respond)
             {
                 await Navigation.PushAsync(new DemandeDeTransport(_sortieEntity));
+                return;
             }
             else
             {
                 await UserDialogs.Instance.AlertAsync("Vous pouvez toujours le faire plus tard via le menu demande de transport");
             }
-            // Runs after either dialog answer, including after the transport page has been pushed.
+            // Runs only after a "no" answer; a pushed transport page is kept on the stack.
             PopNGo();
         }
 
