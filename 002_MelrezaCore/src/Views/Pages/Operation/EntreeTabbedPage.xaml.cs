@@ -32,6 +32,7 @@ namespace Melreza.Core.Views.Pages.Operation
         private ISortieManager _sortieManager;
         private List<SortieEntity> _listSortie;
         private SanitraceNotification _sortieEntityScanned;
+        private int _timerGeneration;
 
 
         public bool CanF5 { get; set; }
@@ -86,6 +87,7 @@ namespace Melreza.Core.Views.Pages.Operation
         {
             // Each tick starts the fetch and returns before it finishes, so the screen is redrawn
             // after the tick, not within it.
+            var generation = ++_timerGeneration;
             Device.StartTimer(TimeSpan.FromSeconds(Constant.F5Time), () =>
             {
                 Task.Factory.StartNew(async () =>
@@ -99,9 +101,9 @@ namespace Melreza.Core.Views.Pages.Operation
                     });
                 });
 
-                // The timer repeats while CanF5 is true; setting it to false stops it at the next
-                // tick.
-                return CanF5;
+                // The timer repeats while CanF5 is true and no newer timer has been started;
+                // otherwise it stops at the next tick.
+                return CanF5 && generation == _timerGeneration;
             });
 
             base.OnAppearing();
@@ -137,7 +139,7 @@ namespace Melreza.Core.Views.Pages.Operation
             {
                 // The month name is written out in AppResources.Culture.
                 var contentButton = new ContentButtonPage(entity.When.ToString("dd-MMMM-yyyy HH:mm", AppResources.Culture), "");
-                contentButton.Clicked += Button_Clicked;
+                contentButton.Clicked += (s, e) => Navigation.PushAsync(new EntreeSortieDetails(entity, false));
                 MainStackPanel.Children.Add(contentButton);
             }
         }
