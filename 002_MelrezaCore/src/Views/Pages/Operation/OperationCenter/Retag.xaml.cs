@@ -33,11 +33,17 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
         internal async Task Initialize()
         {
             Acr.UserDialogs.UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait, MaskType.Black);
-            var retags = await _retagManager.GetAll(false);
-            // Keeps only the 30 newest records by When, newest first.
-            RetagList = retags.OrderByDescending(mv => mv.When).Take(30).ToList();
-            await F5(false);
-            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+            try
+            {
+                var retags = await _retagManager.GetAll(false);
+                // Keeps only the 30 newest records by When, newest first.
+                RetagList = retags.OrderByDescending(mv => mv.When).Take(30).ToList();
+                await F5(false);
+            }
+            finally
+            {
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+            }
         }
 
         private async Task Fetch()
