@@ -36,16 +36,20 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
         internal async System.Threading.Tasks.Task Initialize()
         {
             UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait);
-
-            var all = await _movementNotificationManager.GetAllSortie();
-            // Keeps the 30 newest exits by When; fewer entries than that are kept as they are.
-            _notificationList = all.OrderByDescending(mv => mv.When).Take(30).ToList();
-            // Runs in the background and is not awaited, so the list is drawn before status
-            // documents arrive and any exception from Download goes unobserved.
-            var download = System.Threading.Tasks.Task.Run(() => AppContainer.Container.Resolve<ICeriseXmlStatusManager>().Download(_notificationList));
-            await F5(false);
-
-            UserDialogs.Instance.HideLoading();
+            try
+            {
+                var all = await _movementNotificationManager.GetAllSortie();
+                // Keeps the 30 newest exits by When; fewer entries than that are kept as they are.
+                _notificationList = all.OrderByDescending(mv => mv.When).Take(30).ToList();
+                // Runs in the background and is not awaited, so the list is drawn before status
+                // documents arrive and any exception from Download goes unobserved.
+                var download = System.Threading.Tasks.Task.Run(() => AppContainer.Container.Resolve<ICeriseXmlStatusManager>().Download(_notificationList));
+                await F5(false);
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         private async System.Threading.Tasks.Task Fetch()
