@@ -41,9 +41,11 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
         //INIT
         internal async Task Initialize()
         {
-            // Every path through this method must reach HideLoading; an exception from GetAll
-            // leaves the loading dialog on screen.
+            // Every path through this method must reach HideLoading, so the body runs inside a
+            // try/finally.
             UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait);
+            try
+            {
 
             var temp = await _manager.GetAll(false);
 
@@ -57,7 +59,11 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
 
             await F5(false);
 
-            UserDialogs.Instance.HideLoading();
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         //FETCH
