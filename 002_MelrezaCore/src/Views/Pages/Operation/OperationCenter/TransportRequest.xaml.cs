@@ -38,6 +38,8 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
         internal async Task Initialize()
         {
             UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait, MaskType.None);
+            try
+            {
             System.Collections.Generic.List<DealEntity> notificationList;
 
             notificationList = await _dealManager.GetAllTransportRequestArchived();
@@ -47,7 +49,11 @@ namespace Melreza.Core.Views.Pages.Operation.OperationCenter
 
 
             await F5(false);
-            UserDialogs.Instance.HideLoading();
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
 
