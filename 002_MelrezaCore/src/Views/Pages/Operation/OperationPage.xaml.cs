@@ -30,7 +30,7 @@ namespace Melreza.Core.Views.Pages.Operation
             _sortieManager = AppContainer.Container.Resolve<ISortieManager>();
             // Fetch is started without being awaited, so the constructor returns before any
             // records load, and its result and any exception are not observed here.
-            Task.Run(async () => { return await Fetch(); });
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { _ = Fetch(); });
         }
 
         private async Task<bool> Fetch()
