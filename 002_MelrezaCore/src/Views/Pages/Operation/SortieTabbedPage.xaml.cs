@@ -25,8 +25,8 @@ namespace Melreza.Core.Views.Pages.Operation
         /// </summary>
         public bool CanF5 { get; set; }
         /// <summary>
-        /// Counts OnAppearing calls so the refresh timer is started once only, at the first
-        /// appearance.
+        /// Counts OnAppearing calls so only one refresh timer runs at a time; reset to zero when
+        /// the timer stops.
         /// </summary>
         public int RefreshTaskCounter { get; private set; }
         public SortieTabbedPage()
@@ -69,9 +69,14 @@ namespace Melreza.Core.Views.Pages.Operation
                         });
                     }
 
-                    // Returning false stops this timer for good; while the counter is above one,
-                    // no new timer is started.
-                    return CanF5;
+                    // Returning false stops this timer; the counter is reset so the next
+                    // appearance starts a new one.
+                    var keepRunning = CanF5;
+                    if (!keepRunning)
+                    {
+                        RefreshTaskCounter = 0;
+                    }
+                    return keepRunning;
                 });
             }
             base.OnAppearing();
