@@ -336,7 +336,7 @@ namespace Melreza.Core.Views.Pages.Retag.Control
             // the matches, and zero means the tag is unknown.
             foreach (MelrezaEntity boucle in _MelrezaList)
             {
-                if (boucle.Id.Contains(BoucleNumberPickerSearch.Text))
+                if (boucle.Id != null && boucle.Id.Contains(BoucleNumberPickerSearch.Text))
                 {
                     BoucleNumberPickerSearch.Text = boucle.Id;
                     i++;
