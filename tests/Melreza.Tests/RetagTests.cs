@@ -32,6 +32,8 @@ namespace Melreza.Tests
             Assert.Contains($"Votre commande {numero} a bien été envoyée", screen);
             Assert.Contains($"operation {numero} (BE10000001): retag type 1, facturation 41001: BE51234501", harness.ApiOutput);
             Assert.Equal((int)Enumerator.TransmitState.CONFIRMED, database.ExecuteScalar<int>("SELECT TransmitState FROM RetagEntity"));
+            // The order carries the facility of the herd left selected, the first one.
+            Assert.Equal("BE10000001-0101", database.ExecuteScalar<string>("SELECT Facility FROM RetagEntity WHERE NumeroTroupeau = ?", "BE10000001-0101"));
 
             Assert.Contains("Sélection date de nettoyage N° BE51234501", screen);
             Assert.Single(Regex.Matches(harness.ApiOutput, "retag type"));

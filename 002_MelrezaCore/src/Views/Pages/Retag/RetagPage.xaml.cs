@@ -98,10 +98,15 @@ namespace Melreza.Core.Views.Pages.Retag
 			foreach (var troupeau in troupeaux)
 			{
 				TroupeauNumberPicker.Items.Add(troupeau.Id);
-				// Facility ends up holding the last herd's facility; with no herds it is never
-				// set.
+				// Facility is replaced by the selected herd's facility when a herd is selected;
+				// with no herds it is never set.
 				RetagData.Facility = troupeau.Facility;
 			}
+			TroupeauNumberPicker.SelectedIndexChanged += (s, e) =>
+			{
+				if (TroupeauNumberPicker.SelectedIndex >= 0 && TroupeauNumberPicker.SelectedIndex < troupeaux.Count)
+					RetagData.Facility = troupeaux[TroupeauNumberPicker.SelectedIndex].Facility;
+			};
 			// Preselect the first herd only when one exists; SelectedIndex 0 on an empty picker
 			// would select nothing.
 			if(troupeaux.Count >= 1)
