@@ -47,7 +47,7 @@ namespace Melreza.Core.Views.Pages.Retag
         private RetagEntity Retag;
         private UserEntity _user;
         private List<RetagEntity> _retagAlreadyExistingList;
-        private List<MelrezaEntity> MelrezaList;
+        private List<MelrezaEntity> MelrezaList = new List<MelrezaEntity>();
         private bool listColorTri = false;
 
         private void Init(bool twoBoucle)
@@ -80,7 +80,7 @@ namespace Melreza.Core.Views.Pages.Retag
             _user = Task.Run(async () => await AppContainer.Container.Resolve<IUserManager>().GetUser("CurrentUser")).Result;
             ITroupeauManager troupeauManager = AppContainer.Container.Resolve<ITroupeauManager>();
             // Herds are filtered to the current user's operator number and only the herd of this
-            // retag loads MelrezaList; if none matches, MelrezaList stays null.
+            // retag loads MelrezaList; if none matches, MelrezaList stays empty.
             foreach (var troupeau in Task.Run(() => troupeauManager.GetAll()).Result.Where(troupeau =>
                 troupeau.NumeroOperateur == _user.Numero_Operateur).ToList())
             {
@@ -123,19 +123,19 @@ namespace Melreza.Core.Views.Pages.Retag
                 // alerts instead of adding a duplicate row.
                 foreach (var boucle in BoucleList)
                 {
-                    if (_MelrezaListRetagSelected.Contains(boucle.NumeroBoucle))
+                    if (_MelrezaListRetagSelected.Select(s => s.Replace(" ", "")).Contains(boucle.NumeroBoucle))
                     {
                         BoucleListContent.Add(boucle.NumeroBoucle);
                     }
                 }
                 foreach (var item in _MelrezaListRetagSelected)
                 {
-                    if (!BoucleListContent.Contains(item))
+                    if (!BoucleListContent.Contains(item.Replace(" ", "")))
                     {
                         var ListCount = BoucleList.Count();
                         RetagBoucleListItem boucle = new RetagBoucleListItem();
-                        // Spaces are removed from the stored number, while the duplicate test
-                        // above compares the unstripped value.
+                        // Spaces are removed from the stored number, and the duplicate test
+                        // above compares the stripped value.
                         boucle.NumeroBoucle = item.Replace(" ", "");
                         // The default tag type follows the mode: one classic plus one electronic
                         // in two-tag mode, a single classic tag otherwise.
@@ -226,14 +226,14 @@ namespace Melreza.Core.Views.Pages.Retag
                 List<string> BoucleListContent = new List<string>();
                 foreach (var boucle in BoucleList)
                 {
-                    if (popup._MelrezaListRetagSelected.Contains(boucle.NumeroBoucle))
+                    if (popup._MelrezaListRetagSelected.Select(s => s.Replace(" ", "")).Contains(boucle.NumeroBoucle))
                     {
                         BoucleListContent.Add(boucle.NumeroBoucle);
                     }
                 }
                 foreach (var item in popup._MelrezaListRetagSelected)
                 {
-                    if (!BoucleListContent.Contains(item))
+                    if (!BoucleListContent.Contains(item.Replace(" ", "")))
                     {
                         var ListCount = BoucleList.Count();
                         RetagBoucleListItem boucle = new RetagBoucleListItem();
