@@ -43,8 +43,8 @@ namespace Melreza.Core.Views.Pages.Retag
             // on a pool thread and is waited on, so the labels below can be filled while the
             // constructor runs.
             this.FacturationList = Task.Run(() => _facturationManager.GetAllFacturationList()).Result.Where(d => d.Id.ToString() == RetagCommand.CoordoneFacturation).ToList();
-            // Assumes at least one account matched; only the first match's label is shown.
-            this.FacturationRetag.Text = this.FacturationList[0].Label;
+            // Only the first match's label is shown; with no match the label keeps its XAML text.
+            if (this.FacturationList.Count > 0) this.FacturationRetag.Text = this.FacturationList[0].Label;
             // Only "1" and "2" are mapped. Any other value leaves the TypeRetag text as set in
             // XAML.
             if (RetagCommand.type_retag == "1") { TypeRetag.Text = AppResources.RetagLabelOneLost; }
