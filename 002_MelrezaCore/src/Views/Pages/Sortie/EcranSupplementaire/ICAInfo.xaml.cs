@@ -410,12 +410,17 @@ namespace Melreza.Core.Views.Pages.Sortie.EcranSupplementaire
             try
             {
                 UserDialogs.Instance.ShowLoading();
-                // isValid is computed but not used to block navigation; incomplete treatments
-                // still move on.
+                // isValid blocks navigation; incomplete treatments do not move on.
                 var isValid = true;
                 foreach (var ica in _listICA)
                 {
                     isValid &= ica.AreInfoCompleteNValid();
+                }
+                if (!isValid)
+                {
+                    UserDialogs.Instance.HideLoading();
+                    await UserDialogs.Instance.AlertAsync(AppResources.NaiccanceCheckMissingInformation);
+                    return;
                 }
                 // The list itself is handed to the notification, so later changes to _listICA show
                 // up in the notification too.
