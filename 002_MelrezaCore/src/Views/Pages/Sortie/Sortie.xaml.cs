@@ -101,8 +101,10 @@ namespace Melreza.Core.Views.Pages.Sortie
                     Init(melrezaList);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
+                throw;
             }
         }     
 
@@ -150,8 +152,8 @@ namespace Melreza.Core.Views.Pages.Sortie
 
                     AddOrReplaceParty("RSP", _me.Numero_Operateur);
                     // The SRC facility is taken from the first animal of the herd, so the herd
-                    // list must not be empty. If it is, the exception is swallowed by the
-                    // constructor's catch and the notification stays unset.
+                    // list must not be empty. If it is, the exception is reported by the
+                    // constructor's catch and passed on to the caller.
                     AddOrReplaceFacilty("SRC", _melrezaList[0].NumeroDeTroupeau);
                     break;
                 case NotificationType.MovementND:
