@@ -10,6 +10,8 @@ namespace Melreza.Core.Views.Pages.Tutorial
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Alert
     {
+        bool isClosing;
+
         public Alert()
         {
             InitializeComponent();
@@ -52,6 +54,9 @@ namespace Melreza.Core.Views.Pages.Tutorial
         /// </summary>
         async void CloseAllPopup()
         {
+            if (isClosing)
+                return;
+            isClosing = true;
             var taskSource = new TaskCompletionSource<bool>();
             var currentHeight = FrameContainer.Height;
             await Task.WhenAll(Img.FadeTo(0, 250));
@@ -70,6 +75,7 @@ namespace Melreza.Core.Views.Pages.Tutorial
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            isClosing = false;
             Img.Scale = 0.3;
             Img.Opacity = 0;
             // The frame is hidden too so it fades in along with the image.
