@@ -133,8 +133,9 @@ namespace Melreza.Core.Views.Pages.Tutorial
 
                     _isTransiting = false;
                 }
-                else if (_tutoPageStack.Count == 1)
+                else if (_tutoPageStack.Count == 1 && !_isTransiting)
                 {
+                    _isTransiting = true;
                     CloseAllPopup();
                 }
             }catch(Exception){
