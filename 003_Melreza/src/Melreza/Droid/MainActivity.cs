@@ -110,9 +110,9 @@ namespace Melreza.Droid
                 AndroidEnvironment.UnhandledExceptionRaiser += delegate (object sender, RaiseThrowableEventArgs args)
                 {
                     System.Diagnostics.Debugger.Break();
-                    // Marking the throwable as handled stops the runtime from ending the process
-                    // for exceptions raised through this path.
-                    args.Handled = true;
+                    // Leaving the throwable unhandled lets the runtime end the process and report
+                    // the crash for exceptions raised through this path.
+                    args.Handled = false;
                 };
 
 
