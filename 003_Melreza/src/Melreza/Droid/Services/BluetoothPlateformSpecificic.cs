@@ -111,10 +111,12 @@ namespace Melreza.Droid.Services
                     if (_adapter == null)
                     {
                         SwitchErrorState(SerialBluetoothError.NoAdapter);
+                        continue;
                     }
                     if (!_adapter.IsEnabled)
                     {
                         SwitchErrorState(SerialBluetoothError.Disabled);
+                        continue;
                     }
 
                     // The device found on an earlier pass is kept, so a later rename or unpair
@@ -137,6 +139,7 @@ namespace Melreza.Droid.Services
 
                     // Open Streams
                     var UUID = Java.Util.UUID.FromString(serviceId);
+                    _socket?.Close();
                     _socket = _device.CreateRfcommSocketToServiceRecord(UUID);
                     if (_socket != null)
                     {
@@ -161,6 +164,10 @@ namespace Melreza.Droid.Services
                                 // ReadLine returns null at end of stream. Empty lines are skipped,
                                 // so listeners never receive an empty string.
                                 string line = await buffer.ReadLineAsync();
+                                if (line == null)
+                                {
+                                    break;
+                                }
                                 if (line.Length > 0)
                                 {
                                     Data = line;
