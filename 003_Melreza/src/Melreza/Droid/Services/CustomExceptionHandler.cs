@@ -14,20 +14,19 @@ namespace Melreza.Droid.Services
         {
         }
 
-        public nint Handle { get; private set; }
+        public new nint Handle => base.Handle;
 
         /// <summary>
-        /// Stores the raw handle without taking JNI ownership.
+        /// Wraps the raw handle using the given JNI ownership.
         /// </summary>
         public CustomExceptionHandler(nint ptr, Android.Runtime.JniHandleOwnership exceptionHandler)
+            : base(ptr, exceptionHandler)
         {
-            Handle = ptr;
         }
 
 
         public CustomExceptionHandler(Java.Lang.Thread.IUncaughtExceptionHandler exceptionHandler)
         {
-            Handle = ((Android.Runtime.IJavaObject)exceptionHandler).Handle;
         }
 
 
