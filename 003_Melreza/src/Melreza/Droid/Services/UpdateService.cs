@@ -37,9 +37,13 @@ namespace Melreza.Droid.Services
                     
                     string webData = client.DownloadString(link);
 
-                    // If the start marker is missing, IndexOf gives -1, so the start becomes
-                    // begin.Length - 1 and the extracted text will not match buildVersion.
-                    int Begin_position = webData.IndexOf(begin, StringComparison.InvariantCultureIgnoreCase) + begin.Length;
+                    // If the start marker is missing, IndexOf gives -1 and no update is reported.
+                    int Begin_index = webData.IndexOf(begin, StringComparison.InvariantCultureIgnoreCase);
+                    if (Begin_index < 0)
+                    {
+                        return false;
+                    }
+                    int Begin_position = Begin_index + begin.Length;
                     int End_position = webData.IndexOf(end, Begin_position, StringComparison.Ordinal);
                     string new_version = Convert.ToString(webData.Substring(Begin_position, End_position - Begin_position).Trim());
 
