@@ -214,7 +214,7 @@ namespace SyneRex.CoreShared.Api
                         {
                             // Lists the active connection types so the analytics event shows the
                             // network in use when the error happened.
-                            string s = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(yo => yo.ToString()));
+                            string s = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(connectionType => connectionType.ToString()));
                             Analytics.TrackEvent("ApiClientException", new Dictionary<string, string>
                             {
                                 { "STATUS", $"Online via {s}" },

@@ -76,7 +76,7 @@ namespace SyneRex.CoreShared.Models
                 VersionNumber = 0;
                 // Joins every active connection type, for example "WiFi, Cellular". The result is
                 // empty when there are none.
-                ConnectivityType = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(yo => yo.ToString()));
+                ConnectivityType = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(connectionType => connectionType.ToString()));
                 // Blocks on the async lookup with .Result, running it on the thread pool so that
                 // it does not wait on the caller's context. A failure arrives as an
                 // AggregateException, which the catch absorbs.

@@ -294,7 +294,7 @@ namespace Melreza.Core.Views.Pages
                             await Navigation.PushPopupAsync(new Views.Pages.Tutorial.Home(theRoot), true);
                         }
 
-                        var connectionTypesConcat = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(yo => yo.ToString()));
+                        var connectionTypesConcat = string.Join(", ", CrossConnectivity.Current.ConnectionTypes.Select(connectionType => connectionType.ToString()));
                         Analytics.TrackEvent("Logged in", new System.Collections.Generic.Dictionary<string, string> { { "STATUS", "Online via " + connectionTypesConcat }, { "USER", user.Username }, { "LANGUE", user.ComprehensiveLangue() } });
                     }
                     else

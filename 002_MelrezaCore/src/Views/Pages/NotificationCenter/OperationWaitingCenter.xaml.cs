@@ -110,9 +110,9 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
                 // birth download above, and the two may finish in either order.
                 _ = Task.Run(() => { return AppContainer.Container.Resolve<ICeriseXmlStatusManager>().Download(_notificationList); });
 
-                var Notificationffer = await _manager.GetAll();
+                var foodChainNotifications = await _manager.GetAll();
                 // Unlike births and exits, slaughter exits get no status download.
-                _foodChainNotificationList = Notificationffer.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                _foodChainNotificationList = foodChainNotifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
                                                              .OrderByDescending(mv => mv.When)
                                                              .Take(30)
                                                              .ToList();

@@ -148,8 +148,8 @@ namespace Melreza.Core.Views.Pages.Sortie
                     Button buttonInQuestion = (DefaultButton)sender;
                     // ClassId holds a herd Id for herd buttons and a lot Guid for lot buttons; a
                     // miss here means a lot button was pressed.
-                    var TOI = troupeauList.FirstOrDefault(tr => tr.Id == buttonInQuestion.ClassId);
-                    if (TOI == null)
+                    var selectedTroupeau = troupeauList.FirstOrDefault(tr => tr.Id == buttonInQuestion.ClassId);
+                    if (selectedTroupeau == null)
                     {
                         // Reached only for lot buttons, so ClassId parses as a Guid; a herd Id
                         // that dropped out of the list since Init would fail to parse and end in
@@ -168,9 +168,9 @@ namespace Melreza.Core.Views.Pages.Sortie
                             await UserDialogs.Instance.AlertAsync(AppResources.AlertNoAnimalInTheLot);
                         }
                     }
-                    else if (!TOI.IsBlocked())
+                    else if (!selectedTroupeau.IsBlocked())
                     {
-                        _troupeau = TOI.Id;
+                        _troupeau = selectedTroupeau.Id;
                         await GoNextScreen();
                     }
                     else
