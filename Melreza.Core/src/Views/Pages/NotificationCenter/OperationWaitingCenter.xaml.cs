@@ -82,47 +82,17 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
             if (firstRun)
             {
                 UserDialogs.Instance.ShowLoading(AppResources.AlertPleaseWait, MaskType.Black);
-                // NAISSANCE
-                var notifications = await _animalNotificationManager.GetAll();
-
-                // Keeps only unsent (Created) entries, newest first, capped at 30. For example, 45
-                // pending births show the 30 most recent, and the title reads (30).
-                _naissanceList = notifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                              .OrderByDescending(mv => mv.When)
-                                              .Take(30)
-                                              .ToList();
+                await LoadLists();
 
                 // Runs in the background and is never awaited, so the page goes on loading and any
                 // exception from Download goes unobserved. The lambda reads the field when it
-                // runs; by then it already holds the birth list built just above.
+                // runs; by then it already holds the birth list built by LoadLists.
                 _ = Task.Run(() => { return AppContainer.Container.Resolve<ICeriseXmlStatusManager>().Download(_naissanceList); });
 
-                // SORTIE
-                var connectedNotifications = await _movementNotificationManager.GetAllSortie();
-
-                _notificationList = connectedNotifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                          .OrderByDescending(mv => mv.When)
-                                                          .Take(30)
-                                                          .ToList();
-
-
                 // Same fire-and-forget download, for the exit list. It runs in parallel with the
-                // birth download above, and the two may finish in either order.
+                // birth download above, and the two may finish in either order. Unlike births and
+                // exits, slaughter exits get no status download.
                 _ = Task.Run(() => { return AppContainer.Container.Resolve<ICeriseXmlStatusManager>().Download(_notificationList); });
-
-                var foodChainNotifications = await _manager.GetAll();
-                // Unlike births and exits, slaughter exits get no status download.
-                _foodChainNotificationList = foodChainNotifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                             .OrderByDescending(mv => mv.When)
-                                                             .Take(30)
-                                                             .ToList();
-
-                var retagEntities = await _retagManager.GetAll();
-                RetagList = retagEntities.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                         .OrderByDescending(mv => mv.When)
-                                         .Take(30)
-                                         .ToList();
-
 
                 // Passing false places the buttons without the entry animation, so the loading
                 // mask is not held for the animation time.
@@ -133,6 +103,42 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
             }
 
             base.OnAppearing();
+        }
+
+        /// <summary>
+        /// Reads the four lists from the store, keeping only their unsent entries.
+        /// </summary>
+        async Task LoadLists()
+        {
+            // NAISSANCE
+            var notifications = await _animalNotificationManager.GetAll();
+
+            // Keeps only unsent (Created) entries, newest first, capped at 30. For example, 45
+            // pending births show the 30 most recent, and the title reads (30).
+            _naissanceList = notifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                          .OrderByDescending(mv => mv.When)
+                                          .Take(30)
+                                          .ToList();
+
+            // SORTIE
+            var connectedNotifications = await _movementNotificationManager.GetAllSortie();
+
+            _notificationList = connectedNotifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                      .OrderByDescending(mv => mv.When)
+                                                      .Take(30)
+                                                      .ToList();
+
+            var foodChainNotifications = await _manager.GetAll();
+            _foodChainNotificationList = foodChainNotifications.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                                         .OrderByDescending(mv => mv.When)
+                                                         .Take(30)
+                                                         .ToList();
+
+            var retagEntities = await _retagManager.GetAll();
+            RetagList = retagEntities.Where(mv => mv.NotificationStatus == NotificationStatus.Created)
+                                     .OrderByDescending(mv => mv.When)
+                                     .Take(30)
+                                     .ToList();
         }
 
         private async void Suivant_Clicked(object sender, EventArgs e)
@@ -191,22 +197,7 @@ namespace Melreza.Core.Views.Pages.NotificationCenter
                 isNotificationSync &= await AppContainer.Container.Resolve<IRetagManager>().Push();
             }
 
-            _naissanceList = (await _animalNotificationManager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                                        .OrderByDescending(mv => mv.When)
-                                                                        .Take(30)
-                                                                        .ToList();
-            _notificationList = (await _movementNotificationManager.GetAllSortie()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                                                   .OrderByDescending(mv => mv.When)
-                                                                                   .Take(30)
-                                                                                   .ToList();
-            _foodChainNotificationList = (await _manager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                                  .OrderByDescending(mv => mv.When)
-                                                                  .Take(30)
-                                                                  .ToList();
-            RetagList = (await _retagManager.GetAll()).Where(mv => mv.NotificationStatus == NotificationStatus.Created)
-                                                      .OrderByDescending(mv => mv.When)
-                                                      .Take(30)
-                                                      .ToList();
+            await LoadLists();
             NaissanceStack.Children.Clear();
             SortieStack.Children.Clear();
             SortieAbattoirStack.Children.Clear();

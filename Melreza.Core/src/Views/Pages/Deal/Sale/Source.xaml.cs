@@ -47,31 +47,11 @@ namespace Melreza.Core.Views.Pages.Deal.Sale
         private IMystifySoftKeyboardService _keyboardMystifier;
         private List<MelrezaEntity> _availableMelreza;
 
-        public Source()
+        /// <summary>
+        /// Sets the page up as the other constructor does with no animals and no herd.
+        /// </summary>
+        public Source() : this(null, null)
         {
-            try
-            {
-                InitializeComponent();
-                Icon = "vente40.png";
-                NavigationPage.SetTitleIcon(this, "vente40.png");
-                Title = AppResources.LabelNewDeclaration + " " + AppResources.LabelVente;
-                _userTypeDestinataireList = new List<UserType>();
-                _me = Task.Run(() => { return AppContainer.Container.Resolve<IUserManager>().GetUser("CurrentUser"); })
-                   .Result;
-                _melrezaManager = AppContainer.Container.Resolve<IMelrezaManager>();
-                _favoriManager = AppContainer.Container.Resolve<IFavoriManager>();
-                _vehiculeManager = AppContainer.Container.Resolve<IVehiculeManager>();
-                _myTruckList = Task.Run(() => { return this._vehiculeManager.GetAllFromUser("currentUser"); }).Result;
-                _melrezaList = new List<MelrezaEntity>();
-                InitDeal();
-                EnFonctionDuChargementSource();
-                DateDeVente.Text = _notification.SaleDate.ToString("dddd dd-MMMM-yyyy HH:mm");
-                InitVisual();
-            }
-            catch (Exception ex)
-            {
-                AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(ex);
-            }
         }
         public Source(List<MelrezaEntity> melrezaList = null, string numeroTroupeau = null)
         {
