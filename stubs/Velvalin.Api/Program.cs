@@ -400,7 +400,8 @@ app.MapPost("/IntentionVente", async (HttpContext contexte) =>
 {
     var entree = JsonConvert.DeserializeObject<BaseSyncInput<DealEntity, Guid>>(await Corps(contexte.Request));
     var affaires = (entree?.ToUpdate ?? new List<DealEntity>()).Select(d => store.EnregistrerAffaire(Moi(contexte), d)).ToList();
-    return affaires.Any() ? Json(affaires) : Json(affaires, "EMPTY");
+    var supprimees = store.SupprimerAffaires(Moi(contexte), entree?.ToDelete ?? new List<Guid>());
+    return affaires.Any() || supprimees ? Json(affaires) : Json(affaires, "EMPTY");
 });
 
 #endregion

@@ -1313,6 +1313,23 @@ namespace Velvalin.Api
         }
 
         /// <summary>
+        /// The sale intentions that the user takes part in are deleted; true when one was.
+        /// </summary>
+        public bool SupprimerAffaires(Compte compte, List<Guid> ids)
+        {
+            lock (Verrou)
+            {
+                var siennes = Affaires(compte).Where(d => ids.Contains(d.Id)).ToList();
+                foreach (var affaire in siennes)
+                {
+                    Console.WriteLine($"sale intention {affaire.Id}: {compte.Operateur} deleted");
+                    _affaires.Remove(affaire.Id);
+                }
+                return siennes.Any();
+            }
+        }
+
+        /// <summary>
         /// A member of the app's enum read by its name, so the stand-in follows the enum the app
         /// defines.
         /// </summary>

@@ -52,11 +52,11 @@ namespace Melreza.Tests
             using var harness = new Harness();
             // Three days ahead opens the ICA switch.
             var screen = Exit(harness, Sorties, Abattoir, Troupeau, "tap 1", Jour(3), "tap 3",
-                "tap 5", "4503", "tap 4", "tap 1", "type 4 Ciney", "tap 8", "n", "tap 10",
-                // ICAInfo: the animal, a medicine found at the stand-in, the dates and the wait
-                "tap 6", "tap 7", "amox", "tap 8", Jour(-10), "tap 9", Jour(-5), "tap 10", "28", "tap 11",
-                // the complementary screen, the summary
-                "tap 8", "tap 8", "wait:Numéro d'opération");
+                "tap 5", "4503", "tap 5", "4505", "tap 4", "tap 1", "type 4 Ciney", "tap 8", "n", "tap 13",
+                // ICAInfo: both animals, a medicine found at the stand-in, the dates and the wait
+                "tap 5", "tap 8", "amox", "tap 9", Jour(-10), "tap 10", Jour(-5), "tap 11", "28", "tap 12",
+                // the complementary screen, the summary; each treated animal goes out on its own
+                "tap 15", "tap 10", "wait:Numéro d'opération:: 700002");
 
             using var database = harness.Database();
             var id = database.ExecuteScalar<string>("SELECT Id FROM FoodChainNotification");
@@ -64,6 +64,8 @@ namespace Melreza.Tests
             Assert.Matches("^[0-9]+$", numero);
             Assert.Equal((int)Enumerator.NotificationStatus.Sent, database.ExecuteScalar<int>("SELECT NotificationStatus FROM FoodChainNotification"));
             Assert.Equal(101, database.ExecuteScalar<int>("SELECT MEDC_ID FROM Treatment WHERE NotificationId = ?", id));
+            // The treatment of both animals is kept with each of the two notifications.
+            Assert.Equal(2, database.ExecuteScalar<int>("SELECT count(DISTINCT NotificationId) FROM Treatment"));
             Assert.Contains("GET /SearchMedicament/amox", harness.ApiOutput);
             // The slaughterhouse buyer is checked at the stand-in as one.
             Assert.Contains("GET /SearchParOperateur/BE30000001/Qualiviande/Abattoir", harness.ApiOutput);

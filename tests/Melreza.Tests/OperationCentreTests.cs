@@ -40,16 +40,30 @@ namespace Melreza.Tests
             Assert.Contains("(tap) 01-juin-2030 | Lambert (marchand)", screen);
             Assert.Matches(@"== \[Summary\] ==[^=]*690001[^=]*Lambert \(marchand\) BE20000001[^=]*980 €", screen);
             Assert.Contains($"sale intention {DealId}: BE10000001 sent {Enumerator.DealState.Concrétisée}", harness.ApiOutput);
-            using var database = harness.Database();
-            Assert.Equal((int)Enumerator.TransmitState.SYNCHRONIZED, database.ExecuteScalar<int>("SELECT TransmitState FROM DealEntity WHERE Id = ?", DealId));
+            using (var database = harness.Database())
+            {
+                Assert.Equal((int)Enumerator.TransmitState.SYNCHRONIZED, database.ExecuteScalar<int>("SELECT TransmitState FROM DealEntity WHERE Id = ?", DealId));
+                database.Execute("UPDATE DealEntity SET TransmitState = ? WHERE Id = ?", (int)Enumerator.TransmitState.DELETED, DealId);
+            }
+
+            // A deal deleted here goes out with the manual sync and leaves the phone.
+            harness.Run("menu", "tap 3", "wait:Synchronisation terminée");
+
+            Assert.Contains($"sale intention {DealId}: BE10000001 deleted", harness.ApiOutput);
+            using (var database = harness.Database())
+            {
+                Assert.Equal(0, database.ExecuteScalar<int>("SELECT count(*) FROM DealEntity WHERE Id = ?", DealId));
+            }
         }
 
         [Fact]
         public void NoticeReadInItsDetailIsPushedWhenTheCentreCloses()
         {
             using var harness = new Harness();
-            // The bell, "more" on the first notice, Fermer, then the arrow that closes the centre.
-            var screen = harness.Login("mweber", "kuh456", "tap 2", "tap 4", "tap 3", "tap 2");
+            // The bell, "more" on the first notice, Fermer, then the arrow that closes the centre;
+            // another language rebuilds the home page, whose bell then opens one centre.
+            var screen = harness.Login("mweber", "kuh456", "tap 2", "tap 4", "tap 3", "tap 2",
+                "menu", "tap 2", "wait:Mon Profil", "tap 3", "wait:-- choice -- Langue", "2", "back", "wait:Préférences enregistrées", "tap 2", "back");
 
             Assert.Contains("[2] (tap) 2", screen);
             Assert.Contains("[1] (tap) Bienvenue / Willkommen | Campagne IBR\n", screen.Replace("\r", ""));
@@ -59,6 +73,8 @@ namespace Melreza.Tests
                 .ToDictionary(a => a.Element("Title").Value, a => a.Element("NotificationResponseEntity")?.Element("IsRead")?.Value);
             Assert.Equal("true", avis["Bienvenue / Willkommen"]);
             Assert.Null(avis["Campagne IBR"]);
+            var rebuilt = screen.Substring(screen.IndexOf("Préférences enregistrées"));
+            Assert.StartsWith("== [HomePageBase]", rebuilt.Substring(rebuilt.LastIndexOf("\n== ") + 1));
         }
 
         [Fact]

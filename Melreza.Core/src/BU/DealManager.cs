@@ -407,6 +407,20 @@ namespace Melreza.Core.BU
                     }
                 }
 
+                // The deals deleted here go out in one input, and are cleared locally once sent.
+                if (dealData.ToDelete.Count() > 0)
+                {
+                    var s = JsonConvert.SerializeObject(new BaseSyncInput<DealEntity, Guid>
+                    {
+                        ToUpdate = new List<DealEntity>(),
+                        ToDelete = dealData.ToDelete
+                    });
+
+                    var response = await ApiClient.ConnectJSON<StandardJsonResponse<List<DealEntity>>>("IntentionVente", null, Enumerator.Method.POST, s, null, AppContainer.Container.Resolve<IVelvalinConfiguration>().CommonApiUrl);
+
+                    success &= response != null && response.Success && await this.Delete(dealData.ToDelete);
+                }
+
                 return success;
             }
             catch (Exception ex)

@@ -627,11 +627,10 @@ namespace Melreza.Core.BU
                         FoodChainNotification newNotification = (FoodChainNotification)notification.Clone();
                         animalWithTreatment.Add(item);
                         newNotification.AnimalList.Add(item);
-                        // The treatments get new Ids so the copies stored with the split
-                        // notification do not overwrite the rows of the original. The objects
-                        // themselves are modified in place, so the original list also sees the new
-                        // Ids.
-                        newNotification.TreatmentList = allTreatmentOfThisAnimalList.Select(p => { p.Id = Guid.NewGuid(); return p; }).ToList();
+                        // Each split notification gets its own copies of the treatments, with new
+                        // Ids, so a treatment shared by several animals is stored once per copy and
+                        // does not overwrite the rows of the original or of another copy.
+                        newNotification.TreatmentList = allTreatmentOfThisAnimalList.Select(p => p.Clone()).ToList();
                         newNotification.Preneur = notification.Preneur;
                         notificationList.Add(newNotification);
                     }

@@ -5,8 +5,8 @@ namespace SyneRex.CoreShared.Common
 	public static class EleveurStyles
 	{
 
-		// color
-		public static Color bgMenuColor = Color.FromHex("{x:Static color:Theme.BgMenuColor}");
+		// color (the theme colours as the hex values of Melreza.Core's Theme)
+		public static Color bgMenuColor = Color.FromHex("#218c21");
 
 		// Button
 		public static Color borderFacultatifButton = Color.FromHex("#cccccc");
@@ -51,20 +51,20 @@ namespace SyneRex.CoreShared.Common
 		// Menu
 		public static Color bgMenuItemColor = Color.FromHex("#FFFFFF");
 
-		public static Color slideMenuBgColor = Color.FromHex("{x:Static color:Theme.SlideMenuBgColor}");
+		public static Color slideMenuBgColor = Color.FromHex("#218c21");
 		public static Color slideMenuHeaderColor = Color.FromHex("#FFFFFF");
 
 		public static Color green = Color.FromHex("#218c21");
 
 		public static Color validateBTcolor = Color.FromHex("#218c21");
 
-		public static Color red = Color.FromHex("{x:Static color:Theme.Red}");
+		public static Color red = Color.FromHex("#CC0000");
 
 		public static Color Orange = Color.FromHex("#FF7400");
 		public static Color Yellow = Color.FromHex("#FFAA00");
 		public static Color Red = Color.FromHex("#FF0000");
 
-		public static Color Blue = Color.FromHex("{x:Static color:Theme.Blue}");
+		public static Color Blue = Color.FromHex("#235789");
 
 
 		//FONT

@@ -73,24 +73,25 @@ namespace Melreza.Core.Views.Control
         internal async Task MarkItAsSelectedOrNot(bool ShouldSelect)
         {
             // The argument is the current state, not the target: true animates the mark away and
-            // false animates it in, and IsSelected then flips.
+            // false animates it in. IsSelected flips before the animation, so a second tap while it
+            // runs sees the new state.
             if (ShouldSelect)
             {
+                this.IsSelected = false;
                 await this.RadioSelected.ScaleTo(1.5, 250);
                 // Pops to 1.5 for 250 ms, then shrinks to 0 in 150 ms, hiding the mark as the XAML
                 // starts it.
                 await this.RadioSelected.ScaleTo(0, 150);
                 this.MelrezaButton.UpdateBorderColor(Theme.Blue);
-                this.IsSelected = false;
             }
             else
             {
+                this.IsSelected = true;
                 await this.RadioSelected.ScaleTo(1.5, 150);
                 // Pops to 1.5 in 150 ms, then settles at 1 over 250 ms so the selected mark stays
                 // visible.
                 await this.RadioSelected.ScaleTo(1, 250);
                 this.MelrezaButton.UpdateBorderColor(Theme.Red);
-                this.IsSelected = true;
             }
         }
     }

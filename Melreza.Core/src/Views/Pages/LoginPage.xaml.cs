@@ -75,6 +75,7 @@ namespace Melreza.Core.Views.Pages
             }
             catch (Exception e)
             {
+                AppContainer.Container.Resolve<IAppCenterEventHandlerService>().PostExceptionAsync(e);
             }
         }
 
@@ -122,8 +123,8 @@ namespace Melreza.Core.Views.Pages
             SaveLogins.OnColor = Theme.Green;
             ThemeService.ApplyAffiliationTheme();
             // Task.Run(...).Result blocks until the database info record keyed "onlyone" is read;
-            // if the read throws, the constructor's empty catch swallows it and the rest of Init
-            // is skipped.
+            // if the read throws, the constructor's catch reports it and the rest of Init is
+            // skipped.
             var db = Task.Run(()=> AppContainer.Container.Resolve<IDataBaseInfoManager>().Get("onlyone")).Result;
             // Example footer: "Velvalin 2024 © - Version 1.2.3 - DB 5", with the current year, the
             // build version and the database version.

@@ -238,21 +238,23 @@ namespace SyneRex.CoreShared.Common.Constant
             { "FR", "francais" }, {"NL", "nederlands"}, {"DE", "deutsche" }, {"EN", "english"}
         };
 
+        // The theme colours are written as the hex values of Melreza.Core's Theme, which this
+        // library does not reference.
         public static readonly Dictionary<string, Color> MainTheme = new Dictionary<string, Color>
         {
-            {"Vert", Color.FromHex("{x:Static color:Theme.Green}")},
-            {"Rouge", Color.FromHex("{x:Static color:Theme.Red}")},
-            {"Orange", Color.FromHex("{x:Static color:Theme.Orange}")},
-            {"Yellow", Color.FromHex("{x:Static color:Theme.Orange}")}, // On utilise plus le jaune mais sécurité
-            {"Blue", Color.FromHex("{x:Static color:Theme.Blue}")}
+            {"Vert", Color.FromHex("#218c21")},
+            {"Rouge", Color.FromHex("#CC0000")},
+            {"Orange", Color.FromHex("#eca400")},
+            {"Yellow", Color.FromHex("#eca400")}, // On utilise plus le jaune mais sécurité
+            {"Blue", Color.FromHex("#235789")}
         };
 
-        public static readonly Color ColorRouge = Color.FromHex("{x:Static color:Theme.Red}");
-        public static readonly Color ColorVert = Color.FromHex("{x:Static color:Theme.Green}");
-        public static readonly Color ColorBlue = Color.FromHex("{x:Static color:Theme.BlueGreen}");
-        public static readonly Color ColorPouletOrange = Color.FromHex("{x:Static color:Theme.Orange}");
+        public static readonly Color ColorRouge = Color.FromHex("#CC0000");
+        public static readonly Color ColorVert = Color.FromHex("#218c21");
+        public static readonly Color ColorBlue = Color.FromHex("#157a6e");
+        public static readonly Color ColorPouletOrange = Color.FromHex("#eca400");
         public static readonly Color ColorMelrezaOrange = Color.FromHex("#AF6629");
-        public static readonly Color ColorPouletYellow = Color.FromHex("{x:Static color:Theme.Orange}");
+        public static readonly Color ColorPouletYellow = Color.FromHex("#eca400");
         public static readonly Color ColorMelrezaYellow = Color.FromHex("#AF2929"); // Gestion d'erreur, non utilisé normalement
         public static readonly Color ColorNegoTransBlue = Color.FromHex("#90C2E7");
         public static readonly Color ColorNegoTransCyanBlue = Color.FromHex("#4E8098");
@@ -264,11 +266,11 @@ namespace SyneRex.CoreShared.Common.Constant
         public static readonly Color Vert = Color.FromHex("#218c21");
         public static readonly Color Orange = Color.FromHex("#FF7400");
         public static readonly Color Yellow = Color.FromHex("#FFAA00");
-        public static readonly Color Blue = Color.FromHex("{x:Static color:Theme.Blue}");
+        public static readonly Color Blue = Color.FromHex("#235789");
         public static readonly Color ColorBlueMedicament = Color.FromHex("#03a4c9");
 
         public static readonly Color ColorMelrezaBlue = Color.FromHex("#008080");
-        public static readonly Color ColorPouletBlue = Color.FromHex("{x:Static color:Theme.Blue}");
+        public static readonly Color ColorPouletBlue = Color.FromHex("#235789");
         public const string PwdKey = "PwdKey";
         public const string TokenKey = "TokenKey";
         public const string AesKeyKey = "AesKey";

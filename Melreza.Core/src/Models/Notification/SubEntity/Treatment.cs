@@ -55,6 +55,17 @@ namespace Melreza.Core.Models.Notification.SubEntity
         {
             return MEDC_ID > 0 && !string.IsNullOrWhiteSpace(NFTT_CDE) && TMT_DTE_FRM != default(DateTime) && TMT_DTE_TO != default(DateTime) && WAI_PER > -1 && (TMT_DTE_TO - TMT_DTE_FRM).Days >= 0 && AnimalList.Count > 0;
         }
+
+        /// <summary>
+        /// Shallow copy with a fresh Id, so the copy can be stored as its own row next to the
+        /// source.
+        /// </summary>
+        internal Treatment Clone()
+        {
+            var o = this.MemberwiseClone() as Treatment;
+            o.Id = Guid.NewGuid();
+            return o;
+        }
         #endregion Methods
     }
 }

@@ -214,7 +214,8 @@ namespace Melreza.Core.Views.Pages.Accueil
                 }
             }
 
-            //on ajoute l'event sur le badge de notification
+            //on ajoute l'event sur le badge de notification, sans garder celui d'une page précédente
+            App.NotificationInfo.Icon.ClearGestureRecognizer();
             App.NotificationInfo.Icon.AddGestureRecognizer(NotificationImage_Tapped);
 
             //Barre des notifications

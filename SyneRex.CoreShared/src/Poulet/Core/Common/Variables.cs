@@ -23,7 +23,7 @@ namespace Poulet.Core.Common
 		public static int MAXNUMBEROFBIRTHDECLARATION = 4;// 1 à 4
 
 		// Real URL with IP
-		public static string URL = "http://203.0.113.27:18080/AppServer/webresources/";
+		public static string URL = "https://203.0.113.27:18080/AppServer/webresources/";
 
 		public static string URLDISINFECTANT = URL + "model.disinfectant/";
 
